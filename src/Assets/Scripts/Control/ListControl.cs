@@ -1,0 +1,4 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public delegate void OnListLoad(ref int index, ref float height);

@@ -1,0 +1,26 @@
+using UnityEngine;
+using HeadMaster.Conf;
+using HeadMaster.Data;
+
+namespace HeadMaster.Event
+{
+	public class AutumnVisitAskTrigger : CommonTrigger
+	{
+		public AutumnVisitAskTrigger (SchoolInfo school, IEventManager manager)
+			: base(school, manager)
+		{
+		}
+		
+		protected override void OnWork ()
+		{
+			EventInfo info = _event_manager.AllocEvent ();
+			info._name = "AutumnVisitAsk";
+			_event_manager.AppendEvent (info);
+		}
+		
+		protected override bool OnCheck ()
+		{
+			return true;
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+using HeadMaster.Data;
+using HeadMaster.Conf;
+
+namespace HeadMaster.Event
+{
+	//数学竞赛开始
+	public class MathContestBeginHandler : CommonHandler
+	{
+		public MathContestBeginHandler(GameObject panel, SchoolInfo school, IEventManager manager) : base(panel, school, manager)
+		{
+			_popup_msg = ConfManager.Instance.PopupMsgs["MathContestBegin"];
+		}
+
+		protected override void OnHandle(EventInfo info)
+		{
+			int year = _school_info.TimeManager.CurrentYear;
+			int next_year = year + 1;
+			int gradeI_count = _school_info.StudentInfo.GradeSkillCount(1, StudentSkill.Math, true);
+			int gradeII_count = _school_info.StudentInfo.GradeSkillCount(2, StudentSkill.Math, true);
+			int gradeIII_count = _school_info.StudentInfo.GradeSkillCount(3, StudentSkill.Math, true);
+			int total = gradeI_count + gradeII_count + gradeIII_count;
+
+			_popup_control.SetTitle(_popup_msg.title);
+			_popup_control.SetContent(string.Format(_popup_msg.content,
+				 year, next_year, total, gradeIII_count, gradeII_count, gradeI_count));
+			_popup_control.SetButton(PopupButton.Middle, _popup_msg.middle, OnClick);
+		}
+	}
+}
