@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using HeadMaster.Conf;
-using HeadMaster.Utils;
+using HeadMaster.Base;
 
 namespace HeadMaster.Data
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using HeadMaster.Conf;
 
 public class CorporControl : MonoBehaviour
 {

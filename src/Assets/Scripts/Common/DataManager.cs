@@ -17,6 +17,7 @@ public delegate void AdmobShown(AdmobType type);
 public enum StageState
 {
     Init    = 0,
+    Begin   = 0,
     Guide   = 1,
     Work    = 2,
     Pause   = 3,

@@ -7,6 +7,7 @@ namespace HeadMaster.Conf
     {
         StudentPress    = 1,
         StudentQualt    = 2,
+        Public          = 2,
         TeachTime1      = 101,
         TeachTime2      = 102,
         TeachTime3      = 103,

@@ -11,6 +11,7 @@ namespace HeadMaster.Data
     public enum HTestState
     {
         None    = 0,
+        Common  = 0,
         In      = 1,
         Over    = 2,
     }
@@ -53,5 +54,27 @@ namespace HeadMaster.Data
         Music       = 11,
         Art         = 12,
         Informatics = 13,
+        Couragous   = 14,
+    }
+
+    /// <summary>
+    /// 奖牌类型（学生科目编号）
+    /// </summary>
+    public static class MedalType
+    {
+        public const int Mathematics = 2;
+        public const int Physics     = 4;
+        public const int Chemistry   = 5;
+        public const int Biology     = 6;
+        public const int Sports      = 10;
+    }
+
+    /// <summary>
+    /// 竞赛类型（学生科目编号）
+    /// </summary>
+    public enum Contest
+    {
+        Math    = 2,
+        Phys    = 4,
     }
 }

@@ -83,7 +83,7 @@ public class DataManager
 		StreamReader sr = File.OpenText(path);
 		string data = sr.ReadToEnd();
 		sr.Close();
-		data = RijndaelDecrypt(data, "");
+		data = RijndaelDecrypt(data, "xxxxxxxxxxxxxxxxxxxxxxxxxxxxxxxx");
 		return data;
 	}
 
@@ -96,7 +96,7 @@ public class DataManager
 		_save_ident = int.Parse(datas[0]);
 		data = datas[1];
 		sr.Close();
-		data = RijndaelDecrypt(data, "");
+		data = RijndaelDecrypt(data, "xxxxxxxxxxxxxxxxxxxxxxxxxxxxxxxx");
 		return data;
 	}
 

@@ -2,12 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-public enum PopupButton {
-	Left,
-	Right,
-	Middle
-}
-
 public class PopupControl : MonoBehaviour {
 	// 标题
     public Text TitleText;

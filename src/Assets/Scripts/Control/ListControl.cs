@@ -1,4 +1,0 @@
-using UnityEngine;
-using UnityEngine.UI;
-
-public delegate void OnListLoad(ref int index, ref float height);
