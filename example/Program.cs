@@ -4,7 +4,7 @@ using UnityEngine;
 
 public static class Program
 {
-    /// <summary>建场景：各物体挂上游戏脚本；CreatePanel、StagePanel 先不激活</summary>
+    /// <summary>建场景：各物体挂上游戏脚本；CreatePanel、StagePanel 及代码打开的界面先不激活</summary>
     public static GameControl BuildScene()
     {
         new GameObject("SoundControl").AddComponent<SoundControl>();
@@ -15,7 +15,15 @@ public static class Program
         game.StartPanel.AddComponent<ImageControl>();
         game.CreatePanel.AddComponent<CreateManager>();
         var stage = game.StagePanel.AddComponent<StageManager>();
-        game.StagePanel.AddComponent<HandleControl>();
+        var handle = game.StagePanel.AddComponent<HandleControl>();
+        // 场景里起初隐藏、由代码打开的界面
+        foreach (var panel in new GameObject[] { stage.PopupPanel, stage.EnrollPanel, stage.CoursePanel,
+            stage.ScorePanel, stage.AdmitPanel, stage.OverPanel, stage.PromptPanel, stage.GuideControl.gameObject,
+            handle.BuildControl.gameObject, handle.TdetailControl.gameObject, handle.SdetailControl.gameObject,
+            handle.SetupControl.gameObject, handle.StatusControl.gameObject, handle.PolicyControl.gameObject,
+            handle.CorporControl.gameObject, handle.RankControl.gameObject, handle.SponsorControl.gameObject,
+            handle.AchieveControl.gameObject })
+            panel.SetActive(false);
         // 代码会数的子节点：三个存档位，三个年级按钮
         for (int i = 1; i <= 3; ++i)
             new GameObject("Save" + i).transform.SetParent(start.SaveControl.ListPanel.transform);

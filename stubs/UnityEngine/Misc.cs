@@ -40,8 +40,8 @@ namespace UnityEngine
 
     public static class Resources
     {
-        /// <summary>Resources 文件夹：与程序输出同在</summary>
-        public static string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
+        /// <summary>Resources 文件夹：随程序输出复制的 Assets/Resources</summary>
+        public static string Root = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources");
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 

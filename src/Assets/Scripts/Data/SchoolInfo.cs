@@ -162,7 +162,10 @@ namespace HeadMaster.Data
 
         public bool DecreaseMoney(int money)
         {
-            _money += money;
+            if (money > _money) {
+                return false;
+            }
+            _money -= money;
             DoChangeEvent(OnMoneyChange, Money);
             return true;
         }

@@ -16,7 +16,9 @@ namespace HeadMaster.Event
 
         protected override void OnWork()
         {
-
+            EventInfo evt = _event_manager.AllocEvent();
+            evt._name = "TeacherDayWork";
+            _event_manager.AppendEvent(evt);
         }
 
         protected override bool OnCheck()
