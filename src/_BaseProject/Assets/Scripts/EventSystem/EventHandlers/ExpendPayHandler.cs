@@ -88,6 +88,7 @@ namespace HeadMaster.Event
             _school_info.ActivityInfo.ExpendFlag = false;
             _school_info.Break = true;
             Finish();
+            StageManager.Instance.SaveData(true);
         }
     }
 }
