@@ -132,14 +132,14 @@ namespace HeadMaster.Data
             int prestige = _teacher_info.CalcPrestige() + _hardware_info.CalcPrestige() + _student_info.CalcHtestPrestige() + 
                 _student_info.CalcCtestPrestige() + _student_info.CalcMedalPrestige() + _activity_info.CalcPrestige();
             if (prestige < 0) { prestige = 0; }
-            if (prestige != _prestige) {
-                _prestige = prestige;
-                DoChangeEvent(OnPrestigeChange, prestige);
-            }
-            int level = Conf.ConfManager.Instance.GetSchoolLevel(_prestige).level;
+            int level = Conf.ConfManager.Instance.GetSchoolLevel(prestige).level;
             if (level != _level) {
                 _level = level;
                 DoChangeEvent(OnLevelChange, level);
+            }
+            if (prestige != _prestige) {
+                _prestige = prestige;
+                DoChangeEvent(OnPrestigeChange, prestige);
             }
         }
 
