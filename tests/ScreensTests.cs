@@ -239,11 +239,11 @@ public class ScreensTests
         Game.Click(t.LeftList.transform.GetChild(1).GetComponent<Button>());   // 数学
 
         Game.Click(B(t.RightList, 4, 2));
-        Assert.Equal(string.Format(Key("TeacherUp"), "二级教师", "数学", 100, "数学", 0, "数学"), p.ContentText.text);
+        Assert.Equal(string.Format(Key("TeacherUp"), "二级教师", "数学", 200, "数学", 0, "数学"), p.ContentText.text);
         Game.Click(p.ConfirmButton);
         Assert.Equal("数学教研成长值不足，无法晋升！", p.PromptText.text);
         Game.Click(p.CancelButton);
-        teachers.UpdTeachGrow(2, 150);
+        teachers.UpdTeachGrow(2, 250);
         Game.Click(B(t.RightList, 4, 2));
         Game.Click(p.ConfirmButton);
         Assert.Equal(1, teachers.SubjectLevelCount(2, 2));
