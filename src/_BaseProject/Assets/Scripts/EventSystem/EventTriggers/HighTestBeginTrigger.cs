@@ -69,7 +69,7 @@ namespace HeadMaster.Event
             if (info == null)
                 return;
 
-            info.GenerateScore(_school_info.TimeManager.CurrentYear);
+            info.GenerateScore(_school_info.TimeManager.CurrentYear - 1);
 
             EventInfo first;
             if (info.HTestData.First == true)
