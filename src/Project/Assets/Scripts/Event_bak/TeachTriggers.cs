@@ -107,7 +107,7 @@ namespace HeadMaster.Event
                     }
                     else if (conf.down_next >= 0 && point <= conf.down_limit)
                     {
-                        count = (int)(point / conf.up_limit);
+                        count = (int)(point / conf.down_limit);
                         for (StudentSkill skill = StudentSkill.None;
                             skill <= StudentSkill.Couragous;
                             skill++)
