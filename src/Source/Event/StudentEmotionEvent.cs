@@ -46,7 +46,7 @@ namespace HeadMaster.Event {
 	/// <summary>
 	/// 学生逃课事件处理器
 	/// </summary>
-	public class CutClassWorkHandler : EmotionEvHandler {
+	public class CutClassWorkHandler : CommonHandler {
 		public CutClassWorkHandler(
 			GameObject panel, 
 			SchoolInfo school, 
@@ -58,7 +58,7 @@ namespace HeadMaster.Event {
 	/// <summary>
 	/// 学生打架一般事件处理器
 	/// </summary>
-	public class DoFight1WorkHandler : EmotionEvHandler {
+	public class DoFight1WorkHandler : CommonHandler {
 		public DoFight1WorkHandler(
 			GameObject panel, 
 			SchoolInfo school, 
@@ -70,7 +70,7 @@ namespace HeadMaster.Event {
 	/// <summary>
 	/// 学生打架严重事件处理器
 	/// </summary>
-	public class DoFight2WorkHandler : EmotionEvHandler {
+	public class DoFight2WorkHandler : CommonHandler {
 		public DoFight2WorkHandler(
 			GameObject panel, 
 			SchoolInfo school, 
