@@ -177,8 +177,8 @@ public class EventsTermTests
         Assert.Equal("6-30", Day(g));
     }
 
-    // 设情绪等到 titles 之一（不出 others）点掉：只一个年级的素质点、每名中等生学习点按 EmotionEinfos 变
-    static void Emotion(Game g, int point, string[] titles, string[] others)
+    // 设情绪等到 titles 之一（不出 others）点掉：恋爱（EmotionEvHandler）只一个年级的素质点、每名丙等学习点按 EmotionEinfos 变，其余只关闭
+    static void Emotion(Game g, int point, string[] titles, string[] others, bool applies)
     {
         var grades = Enumerable.Range(1, 3).Select(i => g.Stage.SchoolInfo.StudentInfo.GetGradeInfo(i)).ToList();
         grades.ForEach(gi => gi.SetEmotnPoint(point));
@@ -188,7 +188,7 @@ public class EventsTermTests
         g.ClickPopup(Middle);
         var changed = grades.Select((gi, i) => (Math.Round(gi.GetQualtPoint() - before[i].Item1),
             Math.Round((gi.GetStudyPoint(2) - before[i].Item2) / gi.GetLevelCount(2)))).Where(d => d != (0, 0));
-        Assert.Equal(new[] { ((double)e.qua_change, (double)e.std_change) }, changed);   // 中等生 study_rate 100
+        Assert.Equal(applies ? new[] { ((double)e.qua_change, (double)e.std_change) } : new (double, double)[0], changed);   // 丙等 study_rate 100
     }
 
     // 从八月底跳到开学排好课
@@ -204,11 +204,11 @@ public class EventsTermTests
         using var g = NewSchool();
         AddGrade(g, 2, 40, 1);
         AddGrade(g, 2, 40, 1);
-        AddGrade(g, 2, 40, 0);   // 状态：三届各 40 名中等生
+        AddGrade(g, 2, 40, 0);   // 状态：三届各 40 名丙等
         StartTerm(g);
         string[] love = { "校园恋情" }, fights = { "学生逃课", "学生冲突", "打架事件" };
-        Emotion(g, -30, love, fights);
-        Emotion(g, 60, fights, love);
+        Emotion(g, -30, love, fights, true);
+        Emotion(g, 60, fights, love, false);
     }
 
     [Fact]
@@ -220,7 +220,7 @@ public class EventsTermTests
         var grade = g.Stage.SchoolInfo.StudentInfo.GetGradeInfo(1);
         grade.SetStudyPoint(3, 2.5f * Conf.StudentLevels[3].down_limit);
         Play(g, () => Shows(g, "学业下滑"));
-        Assert.Equal("近来部分学生的成绩出现下滑：2名优等生学生下降到中等生。", Text(g));
+        Assert.Equal("近来部分学生的成绩出现下滑：2名乙等学生下降到丙等。", Text(g));
         g.ClickPopup(Middle);
         Assert.Equal(new[] { 28, 2 }, new[] { grade.GetLevelCount(3), grade.GetLevelCount(2) });
     }
@@ -272,13 +272,13 @@ public class EventsTermTests
     {
         using var g = NewSchool();
         AddGrade(g, 4, 120, 2);
-        AddGrade(g, 2, 100, 1);   // 状态：120 名尖子生高三（素质点够上名校）、100 名高一，六月初
+        AddGrade(g, 2, 100, 1);   // 状态：120 名甲等高三（素质点够上名校）、100 名高一，六月初
         var seniors = g.Stage.SchoolInfo.StudentInfo.GetGradeInfo(3);
         seniors.SetQualtPoint(100000);
         g.Stage.TimeManager.Init(2, 6, 6);
 
         Play(g, () => Shows(g, "高考开始"));
-        Assert.StartsWith("1-2学年高考开始了！本校共有120名高三学生参加考试，其中尖子生120名", Text(g));
+        Assert.StartsWith("1-2学年高考开始了！本校共有120名高三学生参加考试，其中甲等120名", Text(g));
         g.ClickPopup(Middle);
         Assert.Equal(HTestState.In, seniors.HTestData.State);
         Play(g, () => Shows(g, "1-2学年高考顺利结束"));
