@@ -58,24 +58,6 @@ namespace UnityEngine
             FrameCount = 0;
         }
 
-        public static GameObject Find(string path)
-        {
-            GameObject found = null;
-            foreach (var go in roots) found ??= Find(go, path);
-            return found;
-        }
-
-        private static GameObject Find(GameObject go, string path)
-        {
-            if (go.Path.EndsWith(path) && (go.Path.Length == path.Length || go.Path[go.Path.Length - path.Length - 1] == '/')) return go;
-            foreach (var c in go.transform.children)
-            {
-                var found = Find(c.gameObject, path);
-                if (found != null) return found;
-            }
-            return null;
-        }
-
         private static List<Behaviour> Behaviours()
         {
             var list = new List<Behaviour>();

@@ -21,7 +21,6 @@ namespace UnityEngine
     /// <summary>空白占位音频</summary>
     public class AudioClip : Object
     {
-        public float length => 0;
     }
 
     /// <summary>不出声的音源：播放立即结束</summary>
@@ -31,11 +30,9 @@ namespace UnityEngine
         public float volume = 1;
         public bool playOnAwake = true;
         public bool loop;
-        public bool mute;
         public bool isPlaying => false;
         public void Play() { }
         public void Stop() { }
-        public void PlayOneShot(AudioClip clip) { }
     }
 
     public static class Resources
@@ -94,7 +91,7 @@ namespace UnityEngine
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
     }
 
-    public enum RuntimePlatform { LinuxPlayer = 13, IPhonePlayer = 8, Android = 11 }
+    public enum RuntimePlatform { LinuxPlayer = 13, IPhonePlayer = 8 }
 
     public static class PlayerPrefs
     {
@@ -124,15 +121,11 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
         public static bool HasKey(string key) => Data.ContainsKey(key);
 
         public static int GetInt(string key, int default_value = 0) =>
             Data.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetInt32() : default_value;
-
-        public static float GetFloat(string key, float default_value = 0) =>
-            Data.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : default_value;
 
         public static string GetString(string key, string default_value = "") =>
             Data.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : default_value;
@@ -167,8 +160,6 @@ namespace UnityEngine
         public static Color white => new Color(1, 1, 1);
         public static Color black => new Color(0, 0, 0);
         public static Color red => new Color(1, 0, 0);
-        public static Color green => new Color(0, 1, 0);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f);
     }
 
     public struct Vector2
@@ -188,21 +179,6 @@ namespace UnityEngine
         private static readonly System.Random _random = new System.Random();
         public static int Range(int min, int max) => max <= min ? min : _random.Next(min, max);
         public static float Range(float min, float max) => min + (float)_random.NextDouble() * (max - min);
-    }
-
-    public static class Mathf
-    {
-        public static int Max(int a, int b) => Math.Max(a, b);
-        public static int Min(int a, int b) => Math.Min(a, b);
-        public static float Max(float a, float b) => Math.Max(a, b);
-        public static float Min(float a, float b) => Math.Min(a, b);
-        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-        public static int FloorToInt(float f) => (int)Math.Floor(f);
-        public static int RoundToInt(float f) => (int)Math.Round(f);
-        public static float Abs(float f) => Math.Abs(f);
-        public static int Abs(int i) => Math.Abs(i);
-        public static float Clamp(float v, float min, float max) => Math.Clamp(v, min, max);
-        public static int Clamp(int v, int min, int max) => Math.Clamp(v, min, max);
     }
 
     public class NetworkPlayer

@@ -19,15 +19,9 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object
         {
             if (original is GameObject go) return (T)(Object)go.Clone(null);
-            if (original is Component c) return (T)(Object)c.gameObject.Clone(null).GetComponent(c.GetType());
             return original;
         }
 
-        public static void Destroy(Object o)
-        {
-            if (o is GameObject go) go.DestroyTree();
-            else if (o is Component c) c.gameObject.RemoveComponent(c);
-        }
     }
 
     public class GameObject : Object
@@ -95,13 +89,6 @@ namespace UnityEngine
             return c;
         }
 
-        internal void RemoveComponent(Component c)
-        {
-            if (c is Behaviour b) b.Leave();
-            components.Remove(c);
-            c._destroyed = true;
-        }
-
         // 场景里没有的组件：补上一个（场景文件本该有它）
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
@@ -112,8 +99,6 @@ namespace UnityEngine
             if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) return null;
             return AddComponent(type);
         }
-
-        public T GetComponentInChildren<T>() => GetComponent<T>();
 
         internal GameObject Clone(Transform parent)
         {
@@ -148,16 +133,14 @@ namespace UnityEngine
         public override string name { get => _game_object.name; set => _game_object.name = value; }
         public T GetComponent<T>() => _game_object.GetComponent<T>();
         public Component GetComponent(Type type) => _game_object.GetComponent(type);
-        public T GetComponentInChildren<T>() => _game_object.GetComponentInChildren<T>();
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         private Transform _parent;
         public Vector3 localPosition;
         public Vector3 localScale = new Vector3(1, 1, 1);
-        public Vector3 position;
 
         public Transform parent { get => _parent; set => SetParent(value); }
         public int childCount => children.Count;
@@ -183,24 +166,11 @@ namespace UnityEngine
             return children[index];
         }
 
-        public Transform Find(string name)
-        {
-            var found = children.FirstOrDefault(t => t.name == name);
-            if (found == null)
-            {
-                found = new GameObject(name).transform;
-                found.SetParent(this);
-            }
-            return found;
-        }
-
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     }
 
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta;
-        public Vector2 anchoredPosition;
     }
 
     public class Behaviour : Component
@@ -256,8 +226,6 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
 
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
-
         internal override void OnLeaveEnabled() => Engine.StopCoroutines(this);
     }
 
@@ -284,10 +252,6 @@ namespace UnityEngine
                     var arr = Array.CreateInstance(t.GetElementType(), 1);
                     arr.SetValue(Resources.Blank(t.GetElementType(), f.Name + "0"), 0);
                     f.SetValue(c, arr);
-                }
-                else if (typeof(Object).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(Object))
-                {
-                    f.SetValue(c, Resources.Blank(t, f.Name));
                 }
             }
         }

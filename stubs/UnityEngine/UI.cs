@@ -14,7 +14,6 @@ namespace UnityEngine.UI
     {
         private string _text = string.Empty;
         internal string shown = string.Empty;
-        public int fontSize = 14;
 
         public string text
         {
@@ -32,46 +31,25 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite;
-        public float fillAmount = 1;
     }
 
-    public class Selectable : MonoBehaviour
-    {
-        public bool interactable = true;
-    }
-
-    public class Button : Selectable
+    public class Button : MonoBehaviour
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
-    public class Toggle : Selectable
+    public class InputField : MonoBehaviour
     {
-        public class ToggleEvent : UnityEvent<bool> { }
-        public ToggleEvent onValueChanged = new ToggleEvent();
-        private bool _is_on;
-        public bool isOn
-        {
-            get => _is_on;
-            set { if (_is_on != value) { _is_on = value; onValueChanged.Invoke(value); } }
-        }
-    }
-
-    public class InputField : Selectable
-    {
-        public class SubmitEvent : UnityEvent<string> { }
-        public SubmitEvent onEndEdit = new SubmitEvent();
         /// <summary>玩家输入的内容</summary>
         public string text = string.Empty;
     }
 
-    public class Dropdown : Selectable
+    public class Dropdown : MonoBehaviour
     {
         public class OptionData
         {
             public string text;
-            public Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
         }
@@ -97,25 +75,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public void ClearOptions()
-        {
-            options.Clear();
-            _value = 0;
-        }
-
-        public void AddOptions(List<string> texts)
-        {
-            foreach (var t in texts) options.Add(new OptionData(t));
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<OptionData> datas)
-        {
-            options.AddRange(datas);
-            RefreshShownValue();
-        }
-
-        public void RefreshShownValue()
+        private void RefreshShownValue()
         {
             if (captionText != null && _value < options.Count) captionText.text = options[_value].text;
         }
