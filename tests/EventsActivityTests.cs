@@ -20,16 +20,7 @@ public class EventsActivityTests
         var time = stage.TimeManager;
         Assert.True(game.RunUntil(() =>
         {
-            if (stage.EnrollPanel.activeSelf) stage.EnrollPanel.GetComponent<EnrollControl>().OnConfirmClick();
-            else if (stage.CoursePanel.activeSelf)
-            {
-                var course = stage.CoursePanel.GetComponent<CourseControl>();
-                var up = course.ListControl.transform.GetChild(0).GetChild(2).GetComponent<Button>();
-                while (course.OverplusText.text != "0") up.onClick.Invoke();
-                course.OnConfirmClick();
-            }
-            else if (stage.ScorePanel.activeSelf) stage.ScorePanel.GetComponent<ScoreControl>().OnCloseClick();
-            else if (stage.AdmitPanel.activeSelf) stage.AdmitPanel.GetComponent<AdmitControl>().OnCloseClick();
+            if (game.AnswerPanels()) { }
             else if (stage.PopupPanel.activeSelf)
             {
                 var popup = game.Popup;

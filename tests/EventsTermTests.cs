@@ -26,22 +26,14 @@ public class EventsTermTests
         return g.Printed.Last(l => l.Contains("ShowControl/" + text)).Split(": ")[1];
     }
 
-    // 跑到 until 成立：招生确认，课程补满语文，成绩、录取关闭，弹窗点右或中（招聘点放弃）
+    // 跑到 until 成立：界面照默认作答（AnswerPanels），弹窗点右或中（招聘点放弃）
     static List<string> Play(Game g, Func<bool> until, int max = 40000)
     {
         var seen = new List<string>();
         var s = g.Stage;
         for (int i = 0; i < max && !until(); ++i)
         {
-            if (s.EnrollPanel.activeSelf) s.EnrollPanel.GetComponent<EnrollControl>().OnConfirmClick();
-            else if (s.CoursePanel.activeSelf)
-            {
-                var course = s.CoursePanel.GetComponent<CourseControl>();
-                while (course.OverplusText.text != "0") Game.Click(course.ListControl.transform.GetChild(0).GetChild(2).GetComponent<Button>());
-                course.OnConfirmClick();
-            }
-            else if (s.ScorePanel.activeSelf) s.ScorePanel.GetComponent<ScoreControl>().OnCloseClick();
-            else if (s.AdmitPanel.activeSelf) s.AdmitPanel.GetComponent<AdmitControl>().OnCloseClick();
+            if (g.AnswerPanels()) { }
             else if (s.PopupPanel.activeSelf)
             {
                 var p = g.Popup;

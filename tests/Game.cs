@@ -92,6 +92,23 @@ public class Game : IDisposable
         }, 2000));
     }
 
+    /// <summary>事件打开的界面照默认作答：招生确认，课程补满第一科后确认，成绩、录取关闭；答了返回真</summary>
+    public bool AnswerPanels()
+    {
+        var s = Stage;
+        if (s.EnrollPanel.activeSelf) s.EnrollPanel.GetComponent<EnrollControl>().OnConfirmClick();
+        else if (s.CoursePanel.activeSelf)
+        {
+            var course = s.CoursePanel.GetComponent<CourseControl>();
+            while (course.OverplusText.text != "0") Click(course.ListControl.transform.GetChild(0).GetChild(2).GetComponent<Button>());
+            course.OnConfirmClick();
+        }
+        else if (s.ScorePanel.activeSelf) s.ScorePanel.GetComponent<ScoreControl>().OnCloseClick();
+        else if (s.AdmitPanel.activeSelf) s.AdmitPanel.GetComponent<AdmitControl>().OnCloseClick();
+        else return false;
+        return true;
+    }
+
     /// <summary>等下一个弹窗（跑着日子）</summary>
     public bool WaitPopup(int max = 20000) => RunUntil(() => Stage.PopupPanel.activeSelf, max);
 

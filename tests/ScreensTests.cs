@@ -12,7 +12,7 @@ public class ScreensTests
     private static Button B(ListControl list, int i, int c) => list.transform.GetChild(i).GetChild(c).GetComponent<Button>();
     private static string Key(string key) => ConfManager.Instance.PromptKeys[key];
 
-    /// <summary>过 n 天：弹窗点中间按钮，开支照付，其余接受/拒绝；招生界面按默认确认</summary>
+    /// <summary>过 n 天：弹窗点中间按钮，开支照付，其余接受/拒绝；界面照默认作答</summary>
     private static void PlayDays(Game game, int n, bool accept = false)
     {
         int days = 0;
@@ -20,7 +20,7 @@ public class ScreensTests
         game.Stage.TimeManager.OnDayChange += count;
         Assert.True(game.RunUntil(() =>
         {
-            if (game.Stage.EnrollPanel.activeSelf) game.Stage.EnrollPanel.GetComponent<EnrollControl>().OnConfirmClick();
+            if (game.AnswerPanels()) { }
             else if (game.Stage.PopupPanel.activeSelf)
                 game.ClickPopup(game.Popup.MiddleButton.gameObject.activeSelf ? PopupButton.Middle
                     : accept || game.Popup.TitleText.text == ConfManager.Instance.PopupMsgs["ExpendPay"].title ? PopupButton.Right : PopupButton.Left);
