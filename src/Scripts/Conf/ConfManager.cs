@@ -128,25 +128,14 @@ namespace HeadMaster.Conf
             SchoolPolicy2s = new Dictionary<int, SchoolPolicy>();
             foreach (SchoolPolicy conf in Rows("SchoolPolicys", t => new SchoolPolicy(t)))
             {
-                if (!SchoolPolicys.ContainsKey(conf.kind))
-                {
-                    SchoolPolicys[conf.kind] = new Dictionary<int, SchoolPolicy>();
-                }
-                SchoolPolicys[conf.kind][conf.id] = conf;
+                Group(SchoolPolicys, conf.kind)[conf.id] = conf;
                 SchoolPolicy2s[conf.id] = conf;
             }
 
             SchoolQualts = Rows("SchoolQualts", t => new SchoolQualt(t));
 
             SchoolSponsors = new Dictionary<int, Dictionary<int, SchoolSponsor>>();
-            foreach (SchoolSponsor conf in Rows("SchoolSponsors", t => new SchoolSponsor(t)))
-            {
-                if (!SchoolSponsors.ContainsKey(conf.school_level))
-                {
-                    SchoolSponsors[conf.school_level] = new Dictionary<int, SchoolSponsor>();
-                }
-                SchoolSponsors[conf.school_level][conf.level] = conf;
-            }
+            foreach (SchoolSponsor conf in Rows("SchoolSponsors", t => new SchoolSponsor(t))) { Group(SchoolSponsors, conf.school_level)[conf.level] = conf; }
 
             StudentUnivs = new Dictionary<int, StudentUniv>();
             StudentUniv2s = new Dictionary<int, List<StudentUniv>>();
@@ -160,14 +149,7 @@ namespace HeadMaster.Conf
             StudentAdmits = Rows("StudentAdmits", t => new StudentAdmit(t));
 
             StudentCtests = new Dictionary<int, Dictionary<int, StudentCtest>>();
-            foreach (StudentCtest conf in Rows("StudentCtests", t => new StudentCtest(t)))
-            {
-                if (!StudentCtests.ContainsKey(conf.skill))
-                {
-                    StudentCtests[conf.skill] = new Dictionary<int, StudentCtest>();
-                }
-                StudentCtests[conf.skill][conf.grade] = conf;
-            }
+            foreach (StudentCtest conf in Rows("StudentCtests", t => new StudentCtest(t))) { Group(StudentCtests, conf.skill)[conf.grade] = conf; }
 
             StudentMedals = new Dictionary<int, StudentMedal>();
             foreach (StudentMedal conf in Rows("StudentMedals", t => new StudentMedal(t))) { StudentMedals[conf.skill] = conf; }
@@ -274,12 +256,12 @@ namespace HeadMaster.Conf
             return list;
         }
 
-        // 分组列表
-        private static List<T> Group<T>(Dictionary<int, List<T>> dict, int key)
+        // 分组（列表或字典），没有时新建
+        private static V Group<V>(Dictionary<int, V> dict, int key) where V : new()
         {
             if (!dict.ContainsKey(key))
             {
-                dict[key] = new List<T>();
+                dict[key] = new V();
             }
             return dict[key];
         }
