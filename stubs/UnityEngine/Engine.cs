@@ -91,8 +91,7 @@ namespace UnityEngine
                 if (m == null) continue;
                 try
                 {
-                    var result = m.Invoke(b, null);
-                    if (result is IEnumerator routine && b is MonoBehaviour mb) mb.StartCoroutine(routine);
+                    m.Invoke(b, null);
                 }
                 catch (TargetInvocationException e)
                 {
@@ -119,48 +118,34 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        private readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
+        private readonly IEnumerator _routine;
         private object _wait;
+        private int _frame = -1;
         internal bool stopped;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            _stack.Push(routine);
+            _routine = routine;
         }
 
-        internal bool Done => stopped || _stack.Count == 0;
-
+        // 走到下一个 yield（每帧至多一步）
         internal void Tick()
         {
-            while (!stopped && _stack.Count > 0)
+            if (stopped || !Ready()) return;
+            try
             {
-                if (!Ready()) return;
-                _wait = null;
-                bool more;
-                try
-                {
-                    more = _stack.Peek().MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                    stopped = true;
-                    return;
-                }
-                if (!more)
-                {
-                    _stack.Pop();
-                    continue;
-                }
-                var current = _stack.Peek().Current;
-                if (current is IEnumerator nested) { _stack.Push(nested); continue; }
-                if (current is WaitForSeconds w) w.until = Time.time + w.seconds;
-                _wait = current ?? new object();
-                _frame = Engine.FrameCount;
-                return;
+                stopped = !_routine.MoveNext();
             }
-            stopped = true;
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                stopped = true;
+            }
+            if (stopped) return;
+            if (_routine.Current is WaitForSeconds w) w.until = Time.time + w.seconds;
+            _wait = _routine.Current;
+            _frame = Engine.FrameCount;
         }
 
         // 等待条件：null 为下一帧，WaitForSeconds 为游戏时钟，WWW 为请求完成
@@ -168,15 +153,11 @@ namespace UnityEngine
         {
             switch (_wait)
             {
-                case null: return true;
                 case WaitForSeconds w: return Time.time >= w.until - 1e-4f;
                 case WWW www: return www.isDone;
-                case Coroutine co: return co.Done;
                 default: return _frame != Engine.FrameCount;
             }
         }
-
-        private int _frame = -1;
     }
 
     public class YieldInstruction { }

@@ -142,7 +142,11 @@ namespace UnityEngine
             Save();
         }
 
-        public static void Save() => File.WriteAllText(_file ?? System.IO.Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), JsonSerializer.Serialize(Data));
+        public static void Save()
+        {
+            var data = Data;
+            File.WriteAllText(_file, JsonSerializer.Serialize(data));
+        }
     }
 
     public static class Debug
