@@ -26,8 +26,8 @@ public class EventsTermTests
         return g.Printed.Last(l => l.Contains("ShowControl/" + text)).Split(": ")[1];
     }
 
-    // 跑到 until 成立：界面照默认作答（AnswerPanels），弹窗点右或中（招聘点放弃）
-    static List<string> Play(Game g, Func<bool> until, int max = 40000)
+    // 跑到 until 成立：界面照默认作答（AnswerPanels），弹窗点右或中（招聘点放弃，教师不足 teachers 人时聘用）
+    static List<string> Play(Game g, Func<bool> until, int max = 40000, int teachers = 0)
     {
         var seen = new List<string>();
         var s = g.Stage;
@@ -38,7 +38,8 @@ public class EventsTermTests
             {
                 var p = g.Popup;
                 seen.Add(Day(g) + " " + p.TitleText.text + ": " + Text(g));
-                Game.Click(p.TitleText.text.StartsWith("教师") && p.LeftButton.gameObject.activeSelf ? p.LeftButton
+                Game.Click(p.TitleText.text.StartsWith("教师") && p.LeftButton.gameObject.activeSelf
+                    && g.Stage.SchoolInfo.TeacherInfo.TotalCount >= teachers ? p.LeftButton
                     : p.RightButton.gameObject.activeSelf ? p.RightButton : p.MiddleButton);
             }
             Engine.Frame();
@@ -69,7 +70,7 @@ public class EventsTermTests
         using var g = NewSchool();
         var si = g.Stage.SchoolInfo;
         var seen = Play(g, () => Shows(g, "猎头公司推荐了"));
-        Assert.StartsWith("7-3 教师招聘: 暑假到了", seen[0]);
+        Assert.StartsWith("7-3 教师招聘: 学校已委托猎头公司", seen[0]);
         var m = Regex.Match(Text(g), @"一位\S\S(\S{4})，月薪(\d+)元，聘用需支付中介费(\d+)元");
         Assert.Equal(Conf.TeacherLevels.Values.Single(l => l.name == m.Groups[1].Value).wage.ToString(), m.Groups[2].Value);
         long money = si.Money;
@@ -180,7 +181,8 @@ public class EventsTermTests
         g.ClickPopup(Middle);
         var changed = grades.Select((gi, i) => (Math.Round(gi.GetQualtPoint() - before[i].Item1),
             Math.Round((gi.GetStudyPoint(2) - before[i].Item2) / gi.GetLevelCount(2)))).Where(d => d != (0, 0));
-        Assert.Equal(applies ? new[] { ((double)e.qua_change, (double)e.std_change) } : new (double, double)[0], changed);   // 丙等 study_rate 100
+        var std = Math.Round(e.std_change - Conf.StudentLevels[2].study_balance);   // 丙等 study_rate 100，减去学习平衡
+        Assert.Equal(applies ? new[] { ((double)e.qua_change, std) } : new (double, double)[0], changed);
     }
 
     // 从八月底跳到开学排好课
@@ -215,6 +217,20 @@ public class EventsTermTests
         Assert.Equal("近来部分学生的成绩出现下滑：2名乙等学生下降到丙等。", Text(g));
         g.ClickPopup(Middle);
         Assert.Equal(new[] { 28, 2 }, new[] { grade.GetLevelCount(3), grade.GetLevelCount(2) });
+    }
+
+    [Fact]
+    public void StudyFallsWithTheFirstTeachersAndRisesWithMore()
+    {
+        foreach (int teachers in new[] { 16, 20 })
+        {   // 招满每届新生，玩三个学年
+            using var g = NewSchool();
+            var t = g.Stage.TimeManager;
+            var seen = Play(g, () => t.CurrentYear == 4 && t.CurrentMonth == 7, 400000, teachers);
+            int up = seen.Count(l => l.Contains(" 学业进步:")), down = seen.Count(l => l.Contains(" 学业下滑:"));
+            Assert.Equal(teachers, g.Stage.SchoolInfo.TeacherInfo.TotalCount);
+            Assert.True(teachers == 16 ? down > 0 : up > down, teachers + "人: " + up + " 进步, " + down + " 下滑");
+        }
     }
 
     // 接收转入，加人后送走转出；返回转入的人数、年级、尖子生、优等生、转学费（春季另有学费）
