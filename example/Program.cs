@@ -22,7 +22,9 @@ public static class Program
             handle.BuildControl.gameObject, handle.TdetailControl.gameObject, handle.SdetailControl.gameObject,
             handle.SetupControl.gameObject, handle.StatusControl.gameObject, handle.PolicyControl.gameObject,
             handle.CorporControl.gameObject, handle.RankControl.gameObject, handle.SponsorControl.gameObject,
-            handle.AchieveControl.gameObject })
+            handle.AchieveControl.gameObject, handle.BuildControl.PromptPanel, handle.BuildControl.PromptText.gameObject,
+            handle.TdetailControl.PromptControl.gameObject, handle.StatusControl.PromptControl.gameObject,
+            handle.PolicyControl.PromptControl.gameObject, handle.CorporControl.PromptControl.gameObject })
             panel.SetActive(false);
         // 代码会数的子节点：三个存档位，三个年级按钮
         for (int i = 1; i <= 3; ++i)

@@ -196,6 +196,7 @@ public class BuildControl : MonoBehaviour
         ConfirmButton.onClick.RemoveAllListeners();
         ConfirmButton.onClick.AddListener(delegate () { OnBuildConfirm(conf); });
         ConfirmButton.transform.GetChild(0).GetComponent<Text>().text = "建造";
+        PromptText.gameObject.SetActive(false);
         PromptPanel.SetActive(true);
     }
 
@@ -217,6 +218,7 @@ public class BuildControl : MonoBehaviour
         ConfirmButton.onClick.RemoveAllListeners();
         ConfirmButton.onClick.AddListener(delegate () { OnUpgradeConfirm(info); });
         ConfirmButton.transform.GetChild(0).GetComponent<Text>().text = "升级";
+        PromptText.gameObject.SetActive(false);
         PromptPanel.SetActive(true);
     }
 
@@ -257,6 +259,7 @@ public class BuildControl : MonoBehaviour
         ConfirmButton.onClick.RemoveAllListeners();
         ConfirmButton.onClick.AddListener(OnExpandConfirm);
         ConfirmButton.transform.GetChild(0).GetComponent<Text>().text = "扩建";
+        PromptText.gameObject.SetActive(false);
         PromptPanel.SetActive(true);
     }
 

@@ -96,6 +96,7 @@ public class ScreensTests
         var b = game.Handle.BuildControl;
         var school = game.Stage.SchoolInfo;
         game.Handle.OnBuildClick();
+        Assert.False(b.PromptPanel.activeSelf);
         void Build(int index) { Game.Click(B(b.RightList, index, 1)); Game.Click(b.ConfirmButton); }
         void Refused(string prompt, long money)
         {
@@ -120,6 +121,9 @@ public class ScreensTests
         Game.Click(b.ConfirmButton);
         Refused("扩建费用不足！", 20000);
         Assert.Equal(12000, school.Area);
+        Game.Click(b.CancelButton);
+        Game.Click(B(b.LeftList, 1, 3));                   // 下一个对话框不带上次的拒绝
+        Assert.False(b.PromptText.gameObject.activeSelf);
     }
 
     [Fact]
@@ -131,6 +135,7 @@ public class ScreensTests
         var school = game.Stage.SchoolInfo;
         var p = c.PromptControl;
         game.Handle.OnCorporClick();
+        Assert.False(p.gameObject.activeSelf);
         Assert.Equal("3.00", c.TotalText.text);
         Game.Click(B(list, 0, 4));
         Assert.Equal(Key("TeachLimit"), p.ContentText.text);
@@ -157,6 +162,12 @@ public class ScreensTests
         Game.Click(p.ConfirmButton);
         Assert.Equal("1.00", c.TotalText.text);
         Assert.False(B(list, 4, 4).enabled);               // 篮球队要 2 点
+        Game.Click(B(list, 0, 4));
+        Game.Click(p.ConfirmButton);                       // 经费用完，已有的社团仍可解散
+        Assert.Equal("0.00", c.TotalText.text);
+        Assert.Equal("解散", Game.TextOf(list.transform.GetChild(3).GetChild(4), 0));
+        Game.Click(B(list, 3, 4));
+        Assert.False(school.CorporInfo.HasExist(4));
     }
 
     [Fact]
@@ -168,6 +179,7 @@ public class ScreensTests
         var policy = game.Stage.SchoolInfo.PolicyInfo;
         var p = pc.PromptControl;
         game.Handle.OnPolicyClick();
+        Assert.False(p.gameObject.activeSelf);
         Game.Click(B(list, 0, 2));
         Game.Click(p.ConfirmButton);
         Assert.Equal(980000, game.Stage.SchoolInfo.Money);
@@ -203,6 +215,7 @@ public class ScreensTests
         var p = s.PromptControl;
         school.CourseInfo.SetCourse(1, 6);
         game.Handle.OnDetailClick();
+        Assert.False(p.gameObject.activeSelf);
         Assert.Equal(school.Prestige.ToString(), s.PrestigeText.text);
         Assert.Equal("48000", s.WagefeeText.text);
 
@@ -236,6 +249,7 @@ public class ScreensTests
         var teachers = game.Stage.SchoolInfo.TeacherInfo;
         var p = t.PromptControl;
         game.Handle.OnTDetailClick();
+        Assert.False(p.gameObject.activeSelf);
         Game.Click(t.LeftList.transform.GetChild(1).GetComponent<Button>());   // 数学
 
         Game.Click(B(t.RightList, 4, 2));

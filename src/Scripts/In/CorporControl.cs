@@ -109,7 +109,7 @@ public class CorporControl : MonoBehaviour
         button.onClick.RemoveAllListeners();
 
         // 按钮
-        if (conf.keep > StageManager.Instance.SchoolInfo.GetEffect((int)EffectType.Public))
+        if (!StageManager.Instance.SchoolInfo.CorporInfo.HasExist(conf.id) && conf.keep > StageManager.Instance.SchoolInfo.GetEffect((int)EffectType.Public))
         {   // 不可点击
             button.enabled = false;
             button.transform.GetChild(0).gameObject.SetActive(false);
