@@ -33,6 +33,10 @@ public class SaveLoadTests
             game.NewSchool("育才");
             game.Frames(10);
             Assert.Equal("1/7/2", Date(game));
+            var school = game.Stage.SchoolInfo;
+            Assert.True(school.DecreaseArea(1000));      // 面积减少；不够减时拒绝
+            Assert.Equal(ConfManager.Instance.SchoolParams["AreaInit"] - 1000, school.Area);
+            Assert.False(school.DecreaseArea(school.Area + 1));
             game.Handle.OnSaveClick();
             Assert.True(game.WaitPopup());              // 7月3日的招聘通知，自动存档到这一天
             game.ClickPopup(PopupButton.Middle);
@@ -58,7 +62,7 @@ public class SaveLoadTests
             Assert.Contains("GameControl/StagePanel/ShowControl/DayText: 2", game.Printed);
             Assert.Contains("GameControl/StagePanel/ShowControl/MoneyText: " + ConfManager.Instance.SchoolParams["MoneyInit"], game.Printed);
             Assert.Equal(StageState.Work, game.Stage.State);
-            Assert.Equal(ConfManager.Instance.SchoolParams["AreaInit"], game.Stage.SchoolInfo.Area);
+            Assert.Equal(ConfManager.Instance.SchoolParams["AreaInit"], game.Stage.SchoolInfo.Area);   // 读档只补足不足的面积
             Assert.True(game.WaitPopup(20));             // 日子接着走，又到7月3日
             Assert.Equal("1/7/3", Date(game));
         }
@@ -128,6 +132,7 @@ public class SaveLoadTests
 
             Game.Click(SlotButton(game, 1, 4));
             Game.Click(save.ConfirmButton);
+            Assert.Null(game.Control.DataManager.Get(1));   // 重开先删掉旧存档
             Assert.False(save.gameObject.activeSelf);
             Assert.True(game.Control.CreatePanel.activeSelf);
             game.Frames(1);

@@ -377,7 +377,7 @@ namespace HeadMaster.Data
                 csconf = ConfManager.Instance.StudentLevels [data.Level];
                 for (int i = 0; i < data.Count; i++) {
                     rate = csconf.score_up - csconf.score_down;
-                    score = ConfManager.Instance.Random (csconf.score_down + rate * down / 100, csconf.score_up + rate * up / 100);
+                    score = ConfManager.Instance.Random (csconf.score_down + rate * down / 100, csconf.score_up + rate * up / 100 + 1);
                     foreach (StudentScore item in ConfManager.Instance.StudentScores) {
                         if (score >= item.down && score <= item.up) {
                             _score_data.ScoreDict [item.id]++;

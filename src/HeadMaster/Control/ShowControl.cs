@@ -147,7 +147,7 @@ public class ShowControl : MonoBehaviour {
                 return result;
             }
         }
-        return result;
+        return null;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace HeadMaster
 {
@@ -22,7 +23,7 @@ namespace HeadMaster
                 Hashtable table = new Hashtable();
                 foreach (KeyValuePair<int, float> pair in dict)
                 {
-                    table[pair.Key.ToString()] = pair.Value.ToString();
+                    table[pair.Key.ToString()] = pair.Value.ToString("R", CultureInfo.InvariantCulture);
                 }
                 return table;
             }
@@ -59,7 +60,7 @@ namespace HeadMaster
             {
                 foreach (DictionaryEntry entry in table)
                 {
-                    dict[int.Parse(entry.Key.ToString())] = float.Parse(entry.Value.ToString());
+                    dict[int.Parse(entry.Key.ToString())] = float.Parse(entry.Value.ToString(), CultureInfo.InvariantCulture);
                 }
             }
 

@@ -28,7 +28,7 @@ public class HttpService : MonoBehaviour
 
     private IEnumerator Get(string url, HttpCallback callback)
     {
-        WWW www = new WWW(url);
+        using WWW www = new WWW(url);
         yield return www;
         if (string.IsNullOrEmpty(www.error))
         {

@@ -145,7 +145,10 @@ namespace HeadMaster.Data
 
         public bool DecreaseArea(int area)
         {
-            _area += area;
+            if (area > _area) {
+                return false;
+            }
+            _area -= area;
             DoChangeEvent(OnAreaChange, _area);
             return true;
         }

@@ -95,7 +95,7 @@ public class EventProducer : IEventProducer
 	{
 		EventTrigger trigger;
 		foreach (SchoolPolicy policy_msg in ConfManager.Instance.SchoolPolicy2s.Values) {
-			if (policy_msg.trigger == null || _stage_manager.SchoolInfo.PolicyInfo.HasExist (policy_msg.id) == false) {
+			if (policy_msg.trigger == null || _trigger_dict.ContainsKey (policy_msg.trigger) == false || _stage_manager.SchoolInfo.PolicyInfo.HasExist (policy_msg.id) == false) {
 				continue;
 			}
 			trigger = _trigger_dict [policy_msg.trigger];

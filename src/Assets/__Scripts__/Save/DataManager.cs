@@ -133,6 +133,7 @@ public class DataManager
 		{
 			_auto_item = new SaveItem(_save_ident, 0, 0, 0, string.Empty);
 		}
+		_auto_item.Ident = _save_ident;
 		_auto_item.Year = StageManager.Instance.TimeManager.CurrentYear;
 		_auto_item.Month = StageManager.Instance.TimeManager.CurrentMonth;
 		_auto_item.Day = StageManager.Instance.TimeManager.CurrentDay;

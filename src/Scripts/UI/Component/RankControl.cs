@@ -73,8 +73,8 @@ public class RankControl : MonoBehaviour {
 						ListControl.LoadData((ref int index, ref float height)=> {
 							ShowData(list, ref index, ref height);
 						});
+						return;
 					}
-					return;
 				}
 			}catch {
 			}

@@ -177,8 +177,7 @@ public class SaveControl : MonoBehaviour {
 
 	private void OnNextConfirm(int ident, bool flag) {
 		if(flag) {
-			OnCloseClick();
-			OnDeleteClick(ident);
+			GameControl.Instance.DataManager.Del(ident);
 			OnCreateClick(ident);
 			NextPanel.SetActive(false);
 		}else {

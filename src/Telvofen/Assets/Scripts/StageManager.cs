@@ -289,7 +289,7 @@ public class StageManager : MonoBehaviour
         int area_init = ConfManager.Instance.SchoolParams["AreaInit"];
         if (area_init > _school_info.Area)
         {
-            _school_info.IncreaseArea(area_init);
+            _school_info.IncreaseArea(area_init - _school_info.Area);
         }
         ShowControl.ResetPrompt();
         ShowControl.RefreshName(data.Name);
