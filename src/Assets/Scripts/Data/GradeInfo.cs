@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using HeadMaster.Base;
 using HeadMaster.Conf;
-using HeadMaster.Utils;
 using UnityEngine;
 
 namespace HeadMaster.Data

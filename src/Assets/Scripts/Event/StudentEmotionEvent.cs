@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using HeadMaster.Util;
 using HeadMaster.Conf;
 using HeadMaster.Data;
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using HeadMaster.Util;
-using HeadMaster.Core;
 using HeadMaster.Conf;
 using HeadMaster.Data;
 

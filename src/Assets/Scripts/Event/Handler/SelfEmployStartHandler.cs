@@ -3,7 +3,6 @@ using UnityEngine.Events;
 using HeadMaster.Base;
 using HeadMaster.Data;
 using HeadMaster.Conf;
-using HeadMaster.Render;
 
 namespace HeadMaster.Event
 {

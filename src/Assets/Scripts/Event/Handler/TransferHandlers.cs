@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using HeadMaster.Base;
 using HeadMaster.Conf;
 using HeadMaster.Data;
-using HeadMaster.UI;
 using UnityEngine;
 using UnityEngine.Events;
 
