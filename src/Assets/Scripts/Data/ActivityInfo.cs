@@ -175,7 +175,7 @@ namespace HeadMaster.Data
         /// <summary>
         /// 日变更处理
         /// </summary>
-        override protected void Dayhandle()
+        override protected void DayHandle()
         {
             if (_employ_state > 0)
             {

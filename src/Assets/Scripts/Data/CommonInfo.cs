@@ -17,7 +17,7 @@ namespace HeadMaster.Data
         public CommonInfo(SchoolInfo school)
         {
             _school_info = school;
-            _school_info.TimeManager.OnDayChange += Dayhandle;
+            _school_info.TimeManager.OnDayChange += DayHandle;
             _school_info.TimeManager.OnMonthChange += MonthHandle;
         }
 
@@ -74,7 +74,7 @@ namespace HeadMaster.Data
         /// <summary>
         /// 日变更处理
         /// </summary>
-        virtual protected void Dayhandle()
+        virtual protected void DayHandle()
         {
 
         }

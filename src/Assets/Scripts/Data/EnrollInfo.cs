@@ -149,7 +149,7 @@ namespace HeadMaster.Data
             }
         }
 
-        #region InflunceArea
+        #region InfluenceArea
         /// <summary>
         /// 转学处理
         /// </summary>
@@ -232,7 +232,7 @@ namespace HeadMaster.Data
         /// <summary>
         /// 日变更
         /// </summary>
-        override protected void Dayhandle()
+        override protected void DayHandle()
         {
             if (_enroll_state > 0)
             {

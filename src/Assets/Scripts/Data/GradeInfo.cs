@@ -434,7 +434,7 @@ namespace HeadMaster.Data
             return null;
         }
 
-        protected override void Dayhandle()
+        protected override void DayHandle()
         {
             List<int> updlist = new List<int> ();
             foreach (int key in _event_dict.Keys) {

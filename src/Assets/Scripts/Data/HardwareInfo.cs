@@ -57,7 +57,7 @@ namespace HeadMaster.Data
                 level = hkconf.Levels.Count - 1;
                 for (; level >= 0; level--) {
                     int curlevel = hkconf.Levels [level];
-                    countdic [hkconf.kind] [curlevel] = GetHardHareCount (hkconf.kind, curlevel) + totalcount * 2;
+                    countdic [hkconf.kind] [curlevel] = GetHardwareCount (hkconf.kind, curlevel) + totalcount * 2;
                     totalcount = countdic [hkconf.kind] [curlevel];
                 }
             }
@@ -104,7 +104,7 @@ namespace HeadMaster.Data
                         result += hlconf.GetEffect (id);
                         break;
                     }
-                    levelcount = hkconf.capacity * GetHardHareCount (hlconf.kind, hlconf.level);
+                    levelcount = hkconf.capacity * GetHardwareCount (hlconf.kind, hlconf.level);
                     if (levelcount >= count) {
                         result += hlconf.GetEffect (id) * count / total;
                         break;
@@ -117,7 +117,7 @@ namespace HeadMaster.Data
         }
 
         // 获取指定类型和等级的设施数量
-        public int GetHardHareCount(int kind, int level, bool flag = false)
+        public int GetHardwareCount(int kind, int level, bool flag = false)
         {
             if (!_hardware_dict.ContainsKey (kind)) {
                 return 0;
@@ -187,7 +187,7 @@ namespace HeadMaster.Data
             return true;
         }
 
-        protected override void Dayhandle()
+        protected override void DayHandle()
         {
             bool flag = false;
             foreach (Dictionary<int, HardwareData> dict in _hardware_dict.Values) {
@@ -214,7 +214,7 @@ namespace HeadMaster.Data
                 }
                 count = 0;
                 foreach (HardwareLevel item in conf.HardwareLevels.Values) {
-                    count += conf.capacity * GetHardHareCount (conf.kind, item.level, true);
+                    count += conf.capacity * GetHardwareCount (conf.kind, item.level, true);
                 }
                 if (conf.kind == 2 && count < teachercount) {
                     DoPromptEvent (OnHardwarePrompt, String.Format (ConfManager.Instance.PromptKeys ["HardwareWarn"], conf.name));

@@ -50,7 +50,7 @@ namespace HeadMaster.Data
             return result;
         }
 
-        protected override void Dayhandle()
+        protected override void DayHandle()
         {
             bool flag = false;
             List<int> updlist = new List<int> ();

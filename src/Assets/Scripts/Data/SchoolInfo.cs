@@ -666,15 +666,15 @@ namespace HeadMaster.Data
             }
 
             int ctest_count = 0;
-            int prestige = subject_count * ctest_conf.total_weight / count;
-            int prestige_up = prestige * ctest_conf.up_rate / 100;
-            int prestige_down = prestige * ctest_conf.down_rate / 100;
-            prestige_up = prestige_up > ctest_conf.total_weight ? ctest_conf.total_weight : prestige_up;
-            prestige_down = prestige_down > ctest_conf.total_weight ? ctest_conf.total_weight : prestige_down;
-            if (prestige_up == prestige_down) {
-                ctest_count = count * prestige_up / ctest_conf.total_weight;
+            int weight = subject_count * ctest_conf.total_weight / count;
+            int weight_up = weight * ctest_conf.up_rate / 100;
+            int weight_down = weight * ctest_conf.down_rate / 100;
+            weight_up = weight_up > ctest_conf.total_weight ? ctest_conf.total_weight : weight_up;
+            weight_down = weight_down > ctest_conf.total_weight ? ctest_conf.total_weight : weight_down;
+            if (weight_up == weight_down) {
+                ctest_count = count * weight_up / ctest_conf.total_weight;
             } else {
-                ctest_count = count * Conf.ConfManager.Instance.Random(prestige_down, prestige_up) / ctest_conf.total_weight;
+                ctest_count = count * Conf.ConfManager.Instance.Random(weight_down, weight_up) / ctest_conf.total_weight;
             }
             ctest_count = ctest_conf.max_count < ctest_count ? ctest_conf.max_count : ctest_count;
 
@@ -716,12 +716,12 @@ namespace HeadMaster.Data
 
         public int CalcHtestPrestige()
         {
-            int first = 0;
+            int prev_total = 0;
             int total_first = GetTotalFirst();
             Dictionary<int, int> total_admit_dict = new Dictionary<int, int>();
             foreach (Conf.StudentAdmit item in Conf.ConfManager.Instance.StudentAdmits) {
-                total_admit_dict[item.level] = GetTotalAdmit(item.level) + first * 2;
-                first = total_admit_dict[item.level];
+                total_admit_dict[item.level] = GetTotalAdmit(item.level) + prev_total * 2;
+                prev_total = total_admit_dict[item.level];
             }
             int index = 0;
             foreach (Conf.PrestigeHightest hightest in Conf.ConfManager.Instance.PrestigeHightests) {
@@ -820,12 +820,12 @@ namespace HeadMaster.Data
         {
             int skill;
             float study = 0f;
-            float addEffct = _school_info.GetEffect(300);
+            float base_time = _school_info.GetEffect(300);
             float added = _school_info.GetEffect(10300);
             for (Conf.EffectType type = Conf.EffectType.SkillTime1; (int)type <= 313; type++) {
                 skill = (int)type % 100;  // skill = 1~13
                 study = (added + _school_info.GetEffect((int)type + 10000)) *
-                    (_school_info.GetEffect((int)type) + addEffct) / 700f;
+                    (_school_info.GetEffect((int)type) + base_time) / 700f;
                 foreach (KeyValuePair<int, GradeInfo> pair in _cur_grade_dict) {
                     if (pair.Key != 0 && pair.Value.HTestData.State == HTestState.Common) {
                         pair.Value.UpdSkillPoint(skill, study);
@@ -1010,9 +1010,9 @@ namespace HeadMaster.Data
             if (table.ContainsKey("hisdict")) {
                 GradeInfo grade_info;
                 ArrayList array_list = table["hisdict"] as ArrayList;
-                foreach (object rigester in array_list) {
+                foreach (object item in array_list) {
                     grade_info = new GradeInfo(_school_info);
-                    grade_info.Init(rigester as Hashtable);
+                    grade_info.Init(item as Hashtable);
                     _his_grade_dict[grade_info.GradeIndex] = grade_info;
                 }
             }

@@ -109,13 +109,13 @@ namespace HeadMaster.Data
 		public bool CheckTeacher(int subject)
 		{
 			int stu_count = 0;
-			int teach_count0 = _school_info.StudentInfo.TotalCount1;
+			int stu_total = _school_info.StudentInfo.TotalCount1;
 			TeachSubject info = ConfManager.Instance.TeachSubjects[subject];
 			foreach (TeacherLevel level_info in ConfManager.Instance.TeacherLevels.Values)
 			{
 				stu_count += level_info.stu_count*info.stu_ratio*SubjectLevelCount(info.id, level_info.level);
 			}
-			if (stu_count < teach_count0)
+			if (stu_count < stu_total)
 			{
 				return false;
 			}
@@ -274,7 +274,7 @@ namespace HeadMaster.Data
 		protected override void MonthHandle()
 		{
 			int teach_count = 0;
-			int stu_count0 = _school_info.StudentInfo.TotalCount1;
+			int stu_total = _school_info.StudentInfo.TotalCount1;
 			foreach (TeachSubject teach_info in ConfManager.Instance.TeachSubjects.Values)
 			{
 				teach_count = 0;
@@ -282,7 +282,7 @@ namespace HeadMaster.Data
 				{
 					teach_count += level_info.stu_count*teach_info.stu_ratio*SubjectLevelCount(teach_info.id, level_info.level);
 				}
-				if (teach_count < stu_count0)
+				if (teach_count < stu_total)
 				{
 					DoPromptEvent(OnTeacherPrompt, 
 						          string.Format(ConfManager.Instance.PromptKeys["TeacherWarn"], teach_info.name));

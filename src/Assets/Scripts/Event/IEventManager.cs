@@ -9,7 +9,7 @@ namespace HeadMaster.Event
     {
         EventInfo AllocEvent();             // 分配事件
         void AppendEvent(EventInfo info);   // 添加事件
-        void DelocEvent(EventInfo info);    // 回收事件
+        void DeallocEvent(EventInfo info);    // 回收事件
     }
 
     /// <summary>

@@ -80,10 +80,10 @@ namespace HeadMaster.Event {
 			}
 			int count = 0;
 			int total = 0;
-			foreach(StudentLevel sleve in ConfManager.Instance.StudentLevels.Values) {
-				count = gi.GetLevelCount(sleve.level);
+			foreach(StudentLevel s_level in ConfManager.Instance.StudentLevels.Values) {
+				count = gi.GetLevelCount(s_level.level);
 				total += count;
-				charge += count * _school_info.EnrollInfo.EnrollCharge * sleve.charge_radio / 100;
+				charge += count * _school_info.EnrollInfo.EnrollCharge * s_level.charge_radio / 100;
 			}
 			scount = gi.GetLevelCount(ConfManager.Instance.SchoolParams["StudentSLevel"]);
 			acount = gi.GetLevelCount(ConfManager.Instance.SchoolParams["StudentALevel"]);

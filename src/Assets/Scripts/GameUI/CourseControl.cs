@@ -81,7 +81,7 @@ public class CourseControl : MonoBehaviour
     #region Protected Func
 
     // 增加
-    protected void OnIncreseClick(int subject, Text text)
+    protected void OnIncreaseClick(int subject, Text text)
     {
         if (_overplus == 0)
         {
@@ -97,7 +97,7 @@ public class CourseControl : MonoBehaviour
     }
 
     // 减少
-    protected void OnDecreseClick(int subject, Text text)
+    protected void OnDecreaseClick(int subject, Text text)
     {
         if (ConfManager.Instance.TeachSubjects[subject].less_count >= _course_dict[subject])
         {
@@ -176,10 +176,10 @@ public class CourseControl : MonoBehaviour
         up_button.onClick.RemoveAllListeners();
         down_button.onClick.RemoveAllListeners();
         up_button.onClick.AddListener(() => {
-            OnIncreseClick(conf.id, count_text);
+            OnIncreaseClick(conf.id, count_text);
         });
         down_button.onClick.AddListener(() => {
-            OnDecreseClick(conf.id, count_text);
+            OnDecreaseClick(conf.id, count_text);
         });
 
         item.gameObject.SetActive(true);

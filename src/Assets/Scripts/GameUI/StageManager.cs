@@ -89,7 +89,7 @@ public class StageManager : MonoBehaviour
         _time_manager = new TimeManager(this, DayLength);
         _school_info = new SchoolInfo(_time_manager);
         _time_manager.OnDayChange += this.OnDayChange;
-        _school_info.OnMoneyChange += this.OnShcoolMoneyChange;
+        _school_info.OnMoneyChange += this.OnSchoolMoneyChange;
         _school_info.OnPrestigeChange += this.OnSchoolPrestigeChange;
         _school_info.TeacherInfo.OnCountChange += this.OnTeacherCountChange;
         _school_info.StudentInfo.OnCountChange += this.OnStudentCountChange;
@@ -214,7 +214,7 @@ public class StageManager : MonoBehaviour
         SaveData(true);
     }
 
-    private void OnShcoolMoneyChange(long value)
+    private void OnSchoolMoneyChange(long value)
     {
         ShowControl.RefreshMoney(value);
     }

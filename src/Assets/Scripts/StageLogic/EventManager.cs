@@ -135,7 +135,7 @@ public class EventManager : IEventManager
 		}
 	}
 	
-	public void DelocEvent (EventInfo info)
+	public void DeallocEvent (EventInfo info)
 	{
 		info.Reset ();
 		_free_event_queue.Enqueue (info);

@@ -34,7 +34,7 @@ namespace HeadMaster.Event
         public void Finish()
         {
             OnFinish();
-            _event_manager.DelocEvent(_event_info);
+            _event_manager.DeallocEvent(_event_info);
             _show_panel.SetActive(false);
             _event_info = null;
         }

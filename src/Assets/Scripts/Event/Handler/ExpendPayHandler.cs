@@ -47,7 +47,7 @@ namespace HeadMaster.Event
         {
             _prompt_control.SetTitle("破产提示");
             _prompt_control.SetContent("确认因为破产而关闭学校吗？");
-            _prompt_control.Show(new UnityAction(OnBreakCancel), new UnityAction(OnBreakConcfirm));
+            _prompt_control.Show(new UnityAction(OnBreakCancel), new UnityAction(OnBreakConfirm));
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace HeadMaster.Event
         /// <summary>
         /// 显示破产提示框，选择确认按钮
         /// </summary>
-        private void OnBreakConcfirm()
+        private void OnBreakConfirm()
         {
             _prompt_control.Hide();
             _over_control.Show();

@@ -43,7 +43,7 @@ namespace HeadMaster.Event
             if (enroll_count <= 0)
                 return;
 
-            int rand_num, i, grade;
+            int rand_num, i, level;
             int total_fee = 0;
             int total_count = 0;
             Dictionary<int, int> enroll_info = new Dictionary<int, int>();
@@ -54,17 +54,17 @@ namespace HeadMaster.Event
                 {
                     if (rand_num < rand.weights[i])
                     {
-                        grade = rand.levels[i];
-                        if (enroll_info.ContainsKey(grade))
+                        level = rand.levels[i];
+                        if (enroll_info.ContainsKey(level))
                         {
-                            enroll_info[grade] += 1;
+                            enroll_info[level] += 1;
                         }
                         else
                         {
-                            enroll_info[grade] = 1;
+                            enroll_info[level] = 1;
                         }
 
-                        total_fee += charge.level_fees[grade];
+                        total_fee += charge.level_fees[level];
                         total_count += 1;
                         break;
                     }

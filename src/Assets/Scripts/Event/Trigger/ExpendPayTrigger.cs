@@ -17,9 +17,9 @@ namespace HeadMaster.Event
         {
             if (_school_info.ActivityInfo.ExpendFlag == true)
             {
-                EventInfo expend_warn = _event_manager.AllocEvent();
-                expend_warn._name = "ExpendPay";
-                _event_manager.AppendEvent(expend_warn);
+                EventInfo expend_pay = _event_manager.AllocEvent();
+                expend_pay._name = "ExpendPay";
+                _event_manager.AppendEvent(expend_pay);
             }
         }
 

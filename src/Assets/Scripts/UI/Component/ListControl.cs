@@ -23,16 +23,16 @@ public class ListControl : MonoBehaviour {
 		float height = 0;
 		Transform child = null;
         var thisrect = this.gameObject.GetComponent<RectTransform>();
-        var parentrect = this.gameObject.transform.parent.GetComponent<RectTransform>().sizeDelta.y;
+        var parent_height = this.gameObject.transform.parent.GetComponent<RectTransform>().sizeDelta.y;
 		handle(ref index, ref height);
 		for(int childindex=index; childindex<this.gameObject.transform.childCount; ++childindex) {
 			child = this.gameObject.transform.GetChild(childindex);
 			child.gameObject.SetActive(false);
 		}
-        if(parentrect > height) {
-            height = parentrect;
+        if(parent_height > height) {
+            height = parent_height;
         }
         thisrect.sizeDelta = new Vector2(thisrect.sizeDelta.x, height);
-        this.gameObject.transform.localPosition = new Vector3(this.gameObject.transform.localPosition.x, (parentrect-height)/2, this.gameObject.transform.localPosition.z);
+        this.gameObject.transform.localPosition = new Vector3(this.gameObject.transform.localPosition.x, (parent_height-height)/2, this.gameObject.transform.localPosition.z);
     }
 }

@@ -38,19 +38,19 @@ public class PolicyControl : MonoBehaviour {
 	#endregion
 
 	private void ShowData(ref int index, ref float height) {
-		var exitpolicy = false;
+		var exist_policy = false;
 		foreach(var policys in ConfManager.Instance.SchoolPolicys.Values) {
-			exitpolicy = false;
+			exist_policy = false;
 			foreach(var policy in policys.Values) {
 				if(policy.show == 0) { continue; }
 				if(StageManager.Instance.SchoolInfo.PolicyInfo.HasExist(policy.id)) {
 					ShowItem(index, policy, true, ref height);
 					index = index + 1;
-					exitpolicy = true;
+					exist_policy = true;
 					break;
 				}
 			}
-			if(!exitpolicy) {
+			if(!exist_policy) {
 				foreach(var policy in policys.Values) {
 					if(policy.show == 0) { continue; }
 					ShowItem(index, policy, false, ref height);
@@ -61,10 +61,10 @@ public class PolicyControl : MonoBehaviour {
 	}
 
 	private void ShowItem(int index, SchoolPolicy conf, bool exist, ref float height) {
-		var transform = ListControl.GetChild(index, "Prefab/PolicyItem");
-		transform.GetChild(0).GetComponent<Text>().text = conf.id.ToString();
-		transform.GetChild(1).GetComponent<Text>().text = conf.name;
-		var button = transform.GetChild(2).GetComponent<Button>();
+		var item = ListControl.GetChild(index, "Prefab/PolicyItem");
+		item.GetChild(0).GetComponent<Text>().text = conf.id.ToString();
+		item.GetChild(1).GetComponent<Text>().text = conf.name;
+		var button = item.GetChild(2).GetComponent<Button>();
 		button.onClick.RemoveAllListeners();
 		if(exist) {
 			button.transform.GetChild(0).GetComponent<Text>().text = conf.unuse;
@@ -77,8 +77,8 @@ public class PolicyControl : MonoBehaviour {
 				OnHandleClick(conf);
 			});
 		}
-		transform.gameObject.SetActive(true);
-		height = height + transform.GetComponent<RectTransform>().sizeDelta.y;
+		item.gameObject.SetActive(true);
+		height = height + item.GetComponent<RectTransform>().sizeDelta.y;
 	}
 	
 	private void OnCancelClick(SchoolPolicy conf) {
@@ -89,14 +89,14 @@ public class PolicyControl : MonoBehaviour {
 		PromptControl.SetTitle("政策");
 		PromptControl.SetContent(ConfManager.Instance.PromptKeys[conf.prompt]);
 		PromptControl.Show(OnHandleCancel, ()=> {
-			OnHandleConcfirm(conf);
+			OnHandleConfirm(conf);
 		});
 	}
 
 	private void OnHandleCancel() {
 		PromptControl.Hide();
 	}
-	private void OnHandleConcfirm(SchoolPolicy conf) {
+	private void OnHandleConfirm(SchoolPolicy conf) {
 		if(!StageManager.Instance.SchoolInfo.DecreaseMoney(conf.cost)) {
 			PromptControl.SetPrompt(ConfManager.Instance.PromptKeys["MoneyLess"]);
 			return;

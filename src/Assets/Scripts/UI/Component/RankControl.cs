@@ -94,13 +94,13 @@ public class RankControl : MonoBehaviour {
 	private void ShowItem(int index, Hashtable table, ref float height) {
 		var record = int.Parse(table["record"].ToString());
 		var levelname = ConfManager.Instance.GetSchoolLevel(record).name;
-		var transform = ListControl.GetChild(index, "Prefab/RankItem");
-		transform.GetChild(0).GetComponent<Text>().text = (index+1).ToString();
-		transform.GetChild(1).GetComponent<Text>().text = table["name"].ToString();
-		transform.GetChild(2).GetComponent<Text>().text = levelname;
-		transform.GetChild(3).GetComponent<Text>().text = table["time"].ToString();
-		transform.gameObject.SetActive(true);
-		height = height + transform.GetComponent<RectTransform>().sizeDelta.y;
+		var item = ListControl.GetChild(index, "Prefab/RankItem");
+		item.GetChild(0).GetComponent<Text>().text = (index+1).ToString();
+		item.GetChild(1).GetComponent<Text>().text = table["name"].ToString();
+		item.GetChild(2).GetComponent<Text>().text = levelname;
+		item.GetChild(3).GetComponent<Text>().text = table["time"].ToString();
+		item.gameObject.SetActive(true);
+		height = height + item.GetComponent<RectTransform>().sizeDelta.y;
 	}
 	
 	#endregion

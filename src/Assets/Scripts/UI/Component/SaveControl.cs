@@ -78,14 +78,14 @@ public class SaveControl : MonoBehaviour {
 		}
 	}
 
-	private bool SetListItem(int index, Transform form) {
-		var name = form.GetChild(0).GetComponent<Text>();
-		var time = form.GetChild(1).GetComponent<Text>();
-		var prompt = form.GetChild(2).GetComponent<Text>();
-		var continue_button = form.GetChild(3).GetComponent<Button>();
-		var reopen_button = form.GetChild(4).GetComponent<Button>();
-		var delete_button = form.GetChild(5).GetComponent<Button>();
-		var create_button = form.GetChild(6).GetComponent<Button>();
+	private bool SetListItem(int index, Transform slot) {
+		var name = slot.GetChild(0).GetComponent<Text>();
+		var time = slot.GetChild(1).GetComponent<Text>();
+		var prompt = slot.GetChild(2).GetComponent<Text>();
+		var continue_button = slot.GetChild(3).GetComponent<Button>();
+		var reopen_button = slot.GetChild(4).GetComponent<Button>();
+		var delete_button = slot.GetChild(5).GetComponent<Button>();
+		var create_button = slot.GetChild(6).GetComponent<Button>();
         continue_button.onClick.RemoveAllListeners();
         reopen_button.onClick.RemoveAllListeners();
         delete_button.onClick.RemoveAllListeners();
@@ -124,7 +124,7 @@ public class SaveControl : MonoBehaviour {
 			});
 		}
 		
-		form.gameObject.SetActive(true);
+		slot.gameObject.SetActive(true);
 		return true;
 	}
 

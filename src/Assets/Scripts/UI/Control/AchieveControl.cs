@@ -38,7 +38,7 @@ public class AchieveControl : MonoBehaviour
 
     private void ShowData(ref int index, ref float height)
     {
-        int index1 = index;
+        int start_index = index;
         int counts;
         SchoolInfo info = StageManager.Instance.SchoolInfo;
         counts = info.StudentInfo.GetTotalFirst();
@@ -116,7 +116,7 @@ public class AchieveControl : MonoBehaviour
             ShowItem(index, "信息奥赛一等奖", counts, ref height);
             ++index;
         }
-        if (index1 == index)
+        if (start_index == index)
         {
             ListControl.gameObject.SetActive(false);
             PromptText.gameObject.SetActive(true);

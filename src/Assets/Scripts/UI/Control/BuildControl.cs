@@ -161,7 +161,7 @@ public class BuildControl : MonoBehaviour
 
     private void ShowBuildData(int kind)
     {
-        bool ismodify = false;
+        bool first = false;
         HardwareKind conf = ConfManager.Instance.HardwareKinds[kind];
         TitleText.text = "建造" + conf.name;
         AreaText.text = conf.area.ToString();
@@ -183,9 +183,9 @@ public class BuildControl : MonoBehaviour
             data = new Dropdown.OptionData();
             data.text = hconf.name;
             LevelDrop.options.Add(data);
-            if (!ismodify)
+            if (!first)
             {
-                ismodify = true;
+                first = true;
                 LevelDrop.value = 0;
                 LevelDrop.captionText.text = data.text;
                 CostText.text = hconf.build_cost.ToString();
@@ -224,7 +224,7 @@ public class BuildControl : MonoBehaviour
 
     private void ShowExpandData()
     {
-        bool ismodify = false;
+        bool first = false;
         TitleText.text = "扩建校园";
         AreaText.text = "----";
         LevelDrop.options.Clear();
@@ -246,9 +246,9 @@ public class BuildControl : MonoBehaviour
             data = new Dropdown.OptionData();
             data.text = pair.Key.ToString();
             LevelDrop.options.Add(data);
-            if (!ismodify)
+            if (!first)
             {
-                ismodify = true;
+                first = true;
                 LevelDrop.value = 0;
                 LevelDrop.captionText.text = data.text;
                 CostText.text = pair.Value.ToString();

@@ -164,7 +164,7 @@ public class CorporControl : MonoBehaviour
             // 创建警告
             PromptControl.SetTitle("社团");
             PromptControl.SetContent(string.Format(HeadMaster.Conf.ConfManager.Instance.PromptKeys[conf.prompt], conf.name, conf.keep, (int)StageManager.Instance.SchoolInfo.GetEffect((int)EffectType.Public)));
-            PromptControl.Show(OnCreateCancel, () => { OnCreateConcfirm(conf); });
+            PromptControl.Show(OnCreateCancel, () => { OnCreateConfirm(conf); });
         }
         else
         {
@@ -183,7 +183,7 @@ public class CorporControl : MonoBehaviour
     }
 
     /** 创建确认 **/
-    private void OnCreateConcfirm(HeadMaster.Conf.SchoolCorpor conf)
+    private void OnCreateConfirm(HeadMaster.Conf.SchoolCorpor conf)
     {
         // 取消
         PromptControl.Hide();

@@ -321,9 +321,9 @@ public class HandleControl : MonoBehaviour
 					// 存储成功
 					string name = StageManager.Instance.SchoolInfo.Name;
 					int rank = int.Parse (table ["rank"].ToString ());
-					int many = int.Parse (table ["win"].ToString ());
+					int win_count = int.Parse (table ["win"].ToString ());
 					StageManager.Instance.ShowControl.AppendPrompt (string.Format (
-						ConfManager.Instance.PromptKeys ["RankPrompt"], name, rank, many), 1);
+						ConfManager.Instance.PromptKeys ["RankPrompt"], name, rank, win_count), 1);
 				}
 			} catch {
 				// 不做处理	

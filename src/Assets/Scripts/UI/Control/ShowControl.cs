@@ -100,13 +100,13 @@ public class ShowControl : MonoBehaviour {
     /// 添加提示消息
     /// </summary>
     public void AppendPrompt(string msg, int count) {
-        int appendEd = 0;
+        int appended = 0;
         foreach (string old_msg in _prompt_queue) {
             if (msg == old_msg) {
-                appendEd += 1;
+                appended += 1;
             }
         }
-        for (int i = appendEd; i < count; i += 1) {
+        for (int i = appended; i < count; i += 1) {
             _prompt_queue.Enqueue(msg);
         }
     }
@@ -155,13 +155,13 @@ public class ShowControl : MonoBehaviour {
     /// </summary>
     private void ShowPrompt(string msg, bool important) {
         _prompt_flag = true;
-        _prompt_coroutine = StartCoroutine(AysncPrompt(msg, important));
+        _prompt_coroutine = StartCoroutine(AsyncPrompt(msg, important));
     }
 
     /// <summary>
     /// 异步显示提示消息
     /// </summary>
-    public IEnumerator AysncPrompt(string msg, bool important) {
+    public IEnumerator AsyncPrompt(string msg, bool important) {
         Text tdata = PromptObj.GetComponent<Text>();
         tdata.text = msg;
         // 先设置颜色

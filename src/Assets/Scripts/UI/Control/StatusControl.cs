@@ -220,7 +220,7 @@ public class StatusControl : MonoBehaviour
         {
             foreach (var inone in one.HardwareLevels.Values)
             {
-                count = StageManager.Instance.SchoolInfo.HardwareInfo.GetHardHareCount(inone.kind, inone.level, false);
+                count = StageManager.Instance.SchoolInfo.HardwareInfo.GetHardwareCount(inone.kind, inone.level, false);
                 if (count <= 0) { continue; }
                 ShowKeepfeeItem(index, one, inone, count, ref height);
                 index++;

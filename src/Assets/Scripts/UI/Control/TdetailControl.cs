@@ -191,8 +191,8 @@ public class TdetailControl : MonoBehaviour
     /// 科目按键处理
     /// </summary>
     /// <param name="subject"></param>
-    /// <param name="form"></param>
-    private void OnSubjectClick(int subject, Transform form)
+    /// <param name="selected"></param>
+    private void OnSubjectClick(int subject, Transform selected)
     {
         // 显示右侧
         Transform item;
@@ -202,7 +202,7 @@ public class TdetailControl : MonoBehaviour
             // 基础项
             if (!item.gameObject.activeSelf) continue;
 
-            if (item == form)
+            if (item == selected)
             {
                 item.GetComponent<Image>().color = ChoseColor;
             }
