@@ -91,7 +91,7 @@ namespace HeadMaster.Data
             int count = 0;
             int levelcount = 0;
             int total = 0;
-            if (id == 10100) {
+            if (id == (int)EffectType.TeachGrow0R) {
                 total = _school_info.TeacherInfo.TotalCount;
             } else {
                 total = _school_info.StudentInfo.TotalCount1;

@@ -798,9 +798,9 @@ namespace HeadMaster.Data
         public void CalcStudyGrow()
         {
             float study = 0f;
-            float basic = _school_info.GetEffect(10200);
-            for (Conf.EffectType type = Conf.EffectType.StudyTime0; (int)type <= 209; type++) {
-                if ((int)type <= 200) {
+            float basic = _school_info.GetEffect((int)Conf.EffectType.StudyGrow0R);
+            for (Conf.EffectType type = Conf.EffectType.StudyTime0; type <= Conf.EffectType.StudyTime9; type++) {
+                if (type <= Conf.EffectType.StudyTime0) {
                     study += basic * _school_info.GetEffect((int)type) / 700f;
                 } else {  // 两节连堂
                     study += (basic + _school_info.GetEffect((int)type + 10000)) * 
@@ -820,9 +820,9 @@ namespace HeadMaster.Data
         {
             int skill;
             float study = 0f;
-            float base_time = _school_info.GetEffect(300);
-            float added = _school_info.GetEffect(10300);
-            for (Conf.EffectType type = Conf.EffectType.SkillTime1; (int)type <= 313; type++) {
+            float base_time = _school_info.GetEffect((int)Conf.EffectType.SkillTime0);
+            float added = _school_info.GetEffect((int)Conf.EffectType.SkillGrow0R);
+            for (Conf.EffectType type = Conf.EffectType.SkillTime1; type <= Conf.EffectType.SkillTime13; type++) {
                 skill = (int)type % 100;  // skill = 1~13
                 study = (added + _school_info.GetEffect((int)type + 10000)) *
                     (_school_info.GetEffect((int)type) + base_time) / 700f;
@@ -836,7 +836,7 @@ namespace HeadMaster.Data
 
         public void CalcQualtGrow()
         {
-            float qualt = _school_info.GetEffect(2);
+            float qualt = _school_info.GetEffect((int)Conf.EffectType.StudentQualt);
             _day_qualt = qualt;
 
             foreach (KeyValuePair<int, GradeInfo> pair in _cur_grade_dict) {
@@ -848,7 +848,7 @@ namespace HeadMaster.Data
 
         public void CalcEmotnGrow()
         {
-            float emotn = _school_info.GetEffect(1) * (1f + _school_info.GetEffect(10001) / 100f) / 7f;
+            float emotn = _school_info.GetEffect((int)Conf.EffectType.StudentPress) * (1f + _school_info.GetEffect((int)Conf.EffectType.StudentPressR) / 100f) / 7f;
             float delta = (emotn - Conf.ConfManager.Instance.SchoolParams["PressBalance"]) / 10f;
             _day_emotn = delta;
 

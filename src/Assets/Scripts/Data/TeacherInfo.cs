@@ -162,8 +162,8 @@ namespace HeadMaster.Data
 		public void CalcTeachGrow()
 		{
 			int subject;
-			float school_value = _school_info.GetEffect(10100);
-			for (EffectType type = EffectType.TeachTime1; (int)type <= 113; type++)
+			float school_value = _school_info.GetEffect((int)EffectType.TeachGrow0R);
+			for (EffectType type = EffectType.TeachTime1; type <= EffectType.TeachTime13; type++)
 			{
 				subject = (int)type % 100;
 				_grow_dict[subject] += school_value*
@@ -296,7 +296,7 @@ namespace HeadMaster.Data
 			_teacher_list.Clear();
 			_level_dict.Clear();
 			_subject_dict.Clear();
-			for (EffectType type = EffectType.TeachTime1; (int)type <= 113; type++)
+			for (EffectType type = EffectType.TeachTime1; type <= EffectType.TeachTime13; type++)
 			{
 				_grow_dict[(int)type % 100] = 0;
 			}

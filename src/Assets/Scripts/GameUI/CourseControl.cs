@@ -89,7 +89,7 @@ public class CourseControl : MonoBehaviour
             return;
         }
 
-        float step = ConfManager.Instance.TeachSubjects[subject].GetEffect(1);
+        float step = ConfManager.Instance.TeachSubjects[subject].GetEffect(EffectType.StudentPress);
         ChangeOverplus(-1);
         ChangePressure(step);
         _course_dict[subject]++;
@@ -105,7 +105,7 @@ public class CourseControl : MonoBehaviour
             return;
         }
 
-        var step = ConfManager.Instance.TeachSubjects[subject].GetEffect(1);
+        var step = ConfManager.Instance.TeachSubjects[subject].GetEffect(EffectType.StudentPress);
         ChangeOverplus(1);
         ChangePressure(-step);
         _course_dict[subject]--;
@@ -170,7 +170,7 @@ public class CourseControl : MonoBehaviour
         }
         _overplus -= count;
         _course_dict[conf.id] = count;
-        _pressure += count * conf.GetEffect(1);
+        _pressure += count * conf.GetEffect(EffectType.StudentPress);
         count_text.text = count.ToString();
 
         up_button.onClick.RemoveAllListeners();

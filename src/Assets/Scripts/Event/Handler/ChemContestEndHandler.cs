@@ -44,7 +44,7 @@ namespace HeadMaster.Event
                 // 生成得奖数据
                 if(count > 0 && grade_info != null)
                 {
-                    grade_info.CTestData.AddCount(5, count);
+                    grade_info.CTestData.AddCount((int)StudentSkill.Chemistry, count);
                 }
             }
             // 等级评价

@@ -45,7 +45,7 @@ namespace HeadMaster.Event
                 // 生成得奖数据
                 if(count > 0 && grade_info != null)
                 {
-                    grade_info.CTestData.AddCount(13, count);
+                    grade_info.CTestData.AddCount((int)StudentSkill.Informatics, count);
                 }
             }
             // 等级评价

@@ -18,7 +18,7 @@ namespace HeadMaster.Event
 
         protected override void OnClick()
         {
-            _school_info.StudentInfo.MedalData.AddCount(10, 1);
+            _school_info.StudentInfo.MedalData.AddCount(MedalType.Sports, 1);
             _school_info.CalcPrestige();
             Finish();
         }
@@ -37,7 +37,7 @@ namespace HeadMaster.Event
 
         protected override void OnClick()
         {
-            _school_info.StudentInfo.MedalData.AddCount(2, 1);
+            _school_info.StudentInfo.MedalData.AddCount(MedalType.Mathematics, 1);
             _school_info.CalcPrestige();
             Finish();
         }
@@ -56,7 +56,7 @@ namespace HeadMaster.Event
 
         protected override void OnClick()
         {
-            _school_info.StudentInfo.MedalData.AddCount(4, 1);
+            _school_info.StudentInfo.MedalData.AddCount(MedalType.Physics, 1);
             _school_info.CalcPrestige();
             Finish();
         }
@@ -75,7 +75,7 @@ namespace HeadMaster.Event
 
         protected override void OnClick()
         {
-            _school_info.StudentInfo.MedalData.AddCount(6, 1);
+            _school_info.StudentInfo.MedalData.AddCount(MedalType.Biology, 1);
             _school_info.CalcPrestige();
             Finish();
         }
@@ -94,7 +94,7 @@ namespace HeadMaster.Event
 
         protected override void OnClick()
         {
-            _school_info.StudentInfo.MedalData.AddCount(5, 1);
+            _school_info.StudentInfo.MedalData.AddCount(MedalType.Chemistry, 1);
             _school_info.CalcPrestige();
             Finish();
         }

@@ -45,9 +45,9 @@ public class RankControl : MonoBehaviour {
 		var sb = new StringBuilder();
 		sb.Append("http://ranking.example:8080/rank.php");
         sb.Append("?plat_id=");
-        sb.Append(1);
+        sb.Append(GameConfig.PlatID);
         sb.Append("&game_id=");
-        sb.Append(201);
+        sb.Append(GameConfig.GameID);
         sb.Append("&user_name=");
         sb.Append(WWW.EscapeURL(StageManager.Instance.SchoolInfo.Name));
         sb.Append("&record=");

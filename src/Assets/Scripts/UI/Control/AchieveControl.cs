@@ -56,31 +56,31 @@ public class AchieveControl : MonoBehaviour
                 ++index;
             }
         }
-        counts = info.StudentInfo.MedalData.GetCount(2);
+        counts = info.StudentInfo.MedalData.GetCount(MedalType.Mathematics);
         if (counts > 0)
         {
             ShowItem(index, "菲尔兹数学奖", counts, ref height);
             ++index;
         }
-        counts = info.StudentInfo.MedalData.GetCount(4);
+        counts = info.StudentInfo.MedalData.GetCount(MedalType.Physics);
         if (counts > 0)
         {
             ShowItem(index, "诺贝尔物理学奖", counts, ref height);
             ++index;
         }
-        counts = info.StudentInfo.MedalData.GetCount(6);
+        counts = info.StudentInfo.MedalData.GetCount(MedalType.Biology);
         if (counts > 0)
         {
             ShowItem(index, "诺贝尔生物学奖", counts, ref height);
             ++index;
         }
-        counts = info.StudentInfo.MedalData.GetCount(5);
+        counts = info.StudentInfo.MedalData.GetCount(MedalType.Chemistry);
         if (counts > 0)
         {
             ShowItem(index, "诺贝尔化学奖", counts, ref height);
             ++index;
         }
-        counts = info.StudentInfo.MedalData.GetCount(10);
+        counts = info.StudentInfo.MedalData.GetCount(MedalType.Sports);
         if (counts > 0)
         {
             ShowItem(index, "奥运会冠军", counts, ref height);

@@ -74,7 +74,7 @@ public class CorporControl : MonoBehaviour
     {
         // 显示总计
         TotalText.text = string.Format("{0:F2}", StageManager.Instance.SchoolInfo.GetEffect((int)EffectType.Public));
-        ChangeText.text = string.Format("{0:F2}", StageManager.Instance.SchoolInfo.CorporInfo.GetEffect(2));
+        ChangeText.text = string.Format("{0:F2}", StageManager.Instance.SchoolInfo.CorporInfo.GetEffect((int)EffectType.Public));
 
         // 每个社团
         foreach(var conf in HeadMaster.Conf.ConfManager.Instance.SchoolCorpors.Values)
