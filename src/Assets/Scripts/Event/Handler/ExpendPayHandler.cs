@@ -36,8 +36,8 @@ namespace HeadMaster.Event
             _popup_control.SetTitle(_popup_msg.title);
             _popup_control.SetContent(string.Format(_popup_msg.content, wage,
                 keep, last_month, live_current, live_fee, total_fee));
-            _popup_control.SetButton(PopupButton.Left, _popup_msg.left, new UnityAction(OnBreakClick));
-            _popup_control.SetButton(PopupButton.Right, _popup_msg.right, new UnityAction(OnPayClick));
+            _popup_control.SetButton(PopupButton.Left, _popup_msg.left, OnBreakClick);
+            _popup_control.SetButton(PopupButton.Right, _popup_msg.right, OnPayClick);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace HeadMaster.Event
         {
             _prompt_control.SetTitle("破产提示");
             _prompt_control.SetContent("确认因为破产而关闭学校吗？");
-            _prompt_control.Show(new UnityAction(OnBreakCancel), new UnityAction(OnBreakConfirm));
+            _prompt_control.Show(OnBreakCancel, OnBreakConfirm);
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace HeadMaster.Event
             _popup_control.SetContent(string.Format(_popup_msg.content,
                 _school_info.TimeManager.CurrentMonth));
             _popup_control.SetButton(PopupButton.Middle, _popup_msg.middle,
-                new UnityAction(OnClick));
+                OnClick);
         }
 
         protected override void OnClick()

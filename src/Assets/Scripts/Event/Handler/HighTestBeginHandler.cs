@@ -20,8 +20,6 @@ namespace HeadMaster.Event
         {
             int s_count, a_count;
             int count  = CalcCount(3, out s_count, out a_count);
-            int s_plan = s_count;
-            int a_plan = a_count;
 
             int current = _school_info.TimeManager.CurrentYear;
             int last    = current - 1;
@@ -29,10 +27,10 @@ namespace HeadMaster.Event
             _popup_control.SetTitle(_popup_msg.title);
             _popup_control.SetContent(string.Format(_popup_msg.content,
                 last, current, count,
-                ConfManager.Instance.StudentLevels[ConfManager.Instance.SchoolParams["StudentSLevel"]].name, s_plan,
-                ConfManager.Instance.StudentLevels[ConfManager.Instance.SchoolParams["StudentALevel"]].name, a_plan));
+                ConfManager.Instance.StudentLevels[ConfManager.Instance.SchoolParams["StudentSLevel"]].name, s_count,
+                ConfManager.Instance.StudentLevels[ConfManager.Instance.SchoolParams["StudentALevel"]].name, a_count));
             _popup_control.SetButton(PopupButton.Middle, _popup_msg.middle,
-                new UnityAction(OnClick));
+                OnClick);
         }
 
         private int CalcCount(int grade, out int scount, out int acount)
@@ -79,7 +77,7 @@ namespace HeadMaster.Event
             _popup_control.SetContent(string.Format(_popup_msg.content,
                 last, current));
             _popup_control.SetButton(PopupButton.Middle, _popup_msg.middle,
-                new UnityAction(OnClick));
+                OnClick);
         }
 
         protected override void OnClick()
@@ -111,12 +109,12 @@ namespace HeadMaster.Event
             _popup_control.SetContent(string.Format(_popup_msg.content,
                 last, current));
             _popup_control.SetButton(PopupButton.Middle, _popup_msg.middle,
-                new UnityAction(OnClick));
+                OnClick);
         }
 
         protected override void OnClick()
         {
-            _score_control.Show(true, new UnityAction(Finish));
+            _score_control.Show(true, Finish);
         }
     }
 
@@ -140,12 +138,12 @@ namespace HeadMaster.Event
             _popup_control.SetContent(string.Format(_popup_msg.content,
                 last, current));
             _popup_control.SetButton(PopupButton.Middle, _popup_msg.middle,
-                new UnityAction(OnClick));
+                OnClick);
         }
 
         protected override void OnClick()
         {
-            _admit_control.Show(new UnityAction(Callback));
+            _admit_control.Show(Callback);
         }
 
         protected void Callback()
@@ -174,7 +172,7 @@ namespace HeadMaster.Event
             _popup_control.SetContent(string.Format(_popup_msg.content,
                 last, current, score));
             _popup_control.SetButton(PopupButton.Middle, _popup_msg.middle,
-                new UnityAction(OnClick));
+                OnClick);
         }
     }
 
@@ -195,7 +193,7 @@ namespace HeadMaster.Event
             _popup_control.SetContent(string.Format(_popup_msg.content,
                 last, current, GetAdmitMsg()));
             _popup_control.SetButton(PopupButton.Middle, _popup_msg.middle,
-                new UnityAction(OnClick));
+                OnClick);
         }
 
         private string GetAdmitMsg()

@@ -22,8 +22,8 @@ namespace HeadMaster.Event
 
             _popup_control.SetTitle(_popup_msg.title);
             _popup_control.SetContent(string.Format(_popup_msg.content, _school_info.TimeManager.CurrentYear, cost));
-            _popup_control.SetButton(PopupButton.Left, _popup_msg.left, new UnityAction(OnClick));
-            _popup_control.SetButton(PopupButton.Right, _popup_msg.right, new UnityAction(OnHoldClick));
+            _popup_control.SetButton(PopupButton.Left, _popup_msg.left, OnClick);
+            _popup_control.SetButton(PopupButton.Right, _popup_msg.right, OnHoldClick);
         }
 
         protected void OnHoldClick()
@@ -58,7 +58,7 @@ namespace HeadMaster.Event
 
             _popup_control.SetTitle(_popup_msg.title);
             _popup_control.SetContent(string.Format(_popup_msg.content, _school_info.TimeManager.CurrentYear, cost, money));
-            _popup_control.SetButton(PopupButton.Middle, _popup_msg.middle, new UnityAction(OnClick));
+            _popup_control.SetButton(PopupButton.Middle, _popup_msg.middle, OnClick);
         }
 
         protected override void OnClick()

@@ -24,7 +24,7 @@ namespace HeadMaster.Event
                ConfManager.Instance.TeacherLevels[ConfManager.Instance.SchoolParams["TeacherSLevel"]].name, 0,
                ConfManager.Instance.TeacherLevels[ConfManager.Instance.SchoolParams["TeacherALevel"]].name));
             _popup_control.SetButton(PopupButton.Middle, _popup_msg.middle,
-                new UnityAction(OnClick));
+                OnClick);
         }
 
         protected override void OnClick()

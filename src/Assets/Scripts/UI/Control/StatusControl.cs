@@ -146,7 +146,7 @@ public class StatusControl : MonoBehaviour
         Item2Title.text = "占比";
         Item3Title.text = "值";
         
-        ListControl.GetComponent<ListControl>().LoadData(ShowPrestigeData);        
+        ListControl.LoadData(ShowPrestigeData);        
     }
 
     /// <summary>
@@ -161,7 +161,7 @@ public class StatusControl : MonoBehaviour
         Item2Title.text = "数量";
         Item3Title.text = "费用";
 
-        ListControl.GetComponent<ListControl>().LoadData(ShowKeepfeeData);
+        ListControl.LoadData(ShowKeepfeeData);
     }
 
     /// <summary>
@@ -176,7 +176,7 @@ public class StatusControl : MonoBehaviour
         Item2Title.text = "数量";
         Item3Title.text = "工资";
 
-        ListControl.GetComponent<ListControl>().LoadData(ShowWagefeeData);
+        ListControl.LoadData(ShowWagefeeData);
     }
 
     /// <summary>
@@ -191,7 +191,7 @@ public class StatusControl : MonoBehaviour
         Item2Title.text = "数量";
         Item3Title.text = "压力";
 
-        ListControl.GetComponent<ListControl>().LoadData(ShowCourseData);
+        ListControl.LoadData(ShowCourseData);
     }
 
     /// <summary>
