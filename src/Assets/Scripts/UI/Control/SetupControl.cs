@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
-/// 설정창 조작 클래스.
+/// 设置面板控制类
 /// </summary>
 public class SetupControl : MonoBehaviour
 {
@@ -14,23 +14,23 @@ public class SetupControl : MonoBehaviour
 	}
 
 	/// <summary>
-	/// 설정창 보임.
+	/// 显示设置面板
 	/// </summary>
-	/// <param name="close_event">설정창이 닫힐 때 호출할 이벤트</param>
+	/// <param name="close_event">设置面板关闭时调用的事件</param>
 	public void Show(UnityAction close_event) {
 		gameObject.SetActive(true);
 		_close_event = close_event;
 	}
 
 	/// <summary>
-	/// 설정창 숨김.
+	/// 隐藏设置面板
 	/// </summary>
 	public void Hide() {
 		gameObject.SetActive(false);
 	}
 
 	/// <summary>
-	/// 확인 버튼이 클릭되면 호출.
+	/// 点击确认按钮时调用
 	/// </summary>
 	public void OnCloseClick() {
 		Hide();
