@@ -49,7 +49,7 @@ public class EventsActivityTests
         var school = game.Stage.SchoolInfo;
         // 春游不组织，其余都举办
         var shown = PlayTo(game, 2, 5, 10, "春游");
-        int people = school.StudentInfo.TotalCount1 + school.TeacherInfo.TotalCount;
+        int people = school.StudentInfo.ActiveCount + school.TeacherInfo.TotalCount;
 
         var teacher = One(shown, "1-9-10", "教师节");
         Assert.Equal("教师节到了，学校向全体教师致以节日的问候！本年度共表彰优秀教师0名，其中特级教师0名，高级教师0名。", teacher.Content);

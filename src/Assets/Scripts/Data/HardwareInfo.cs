@@ -94,7 +94,7 @@ namespace HeadMaster.Data
             if (id == (int)EffectType.TeachGrow0R) {
                 total = _school_info.TeacherInfo.TotalCount;
             } else {
-                total = _school_info.StudentInfo.TotalCount1;
+                total = _school_info.StudentInfo.ActiveCount;
             }
             foreach (HardwareKind hkconf in ConfManager.Instance.HardwareKinds.Values) {
                 count = total;
@@ -206,7 +206,7 @@ namespace HeadMaster.Data
         protected override void MonthHandle()
         {
             int count = 0;
-            int studentcount = _school_info.StudentInfo.TotalCount1;
+            int studentcount = _school_info.StudentInfo.ActiveCount;
             int teachercount = _school_info.TeacherInfo.TotalCount;
             foreach (HardwareKind conf in ConfManager.Instance.HardwareKinds.Values) {
                 if (conf.must == 0 || conf.capacity < 0) {

@@ -209,7 +209,7 @@ namespace HeadMaster.Data
                 _student_info.CalcSkillGrow();
                 _student_info.CalcQualtGrow();
                 _student_info.CalcEmotnGrow();
-                _curr_live_fee += Conf.ConfManager.Instance.SchoolParams["LiveFee"] * (_teacher_info.TotalCount + _student_info.TotalCount1);
+                _curr_live_fee += Conf.ConfManager.Instance.SchoolParams["LiveFee"] * (_teacher_info.TotalCount + _student_info.ActiveCount);
             }
         }
 
@@ -521,7 +521,7 @@ namespace HeadMaster.Data
             }
         }
 
-        public int TotalCount1 {
+        public int ActiveCount {
             get {
                 int count = 0;
                 foreach (GradeInfo grade in _cur_grade_dict.Values) {

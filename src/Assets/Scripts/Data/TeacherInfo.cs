@@ -109,7 +109,7 @@ namespace HeadMaster.Data
 		public bool CheckTeacher(int subject)
 		{
 			int stu_count = 0;
-			int stu_total = _school_info.StudentInfo.TotalCount1;
+			int stu_total = _school_info.StudentInfo.ActiveCount;
 			TeachSubject info = ConfManager.Instance.TeachSubjects[subject];
 			foreach (TeacherLevel level_info in ConfManager.Instance.TeacherLevels.Values)
 			{
@@ -181,7 +181,7 @@ namespace HeadMaster.Data
 			TeacherEffect teach_effect;
 			int teach_count = 0;
 			int stu_count = 0;
-			int stu_total = _school_info.StudentInfo.TotalCount1;
+			int stu_total = _school_info.StudentInfo.ActiveCount;
 			foreach (var ar in _subject_dict)
 			{
 				teach_count = stu_total;
@@ -274,7 +274,7 @@ namespace HeadMaster.Data
 		protected override void MonthHandle()
 		{
 			int teach_count = 0;
-			int stu_total = _school_info.StudentInfo.TotalCount1;
+			int stu_total = _school_info.StudentInfo.ActiveCount;
 			foreach (TeachSubject teach_info in ConfManager.Instance.TeachSubjects.Values)
 			{
 				teach_count = 0;

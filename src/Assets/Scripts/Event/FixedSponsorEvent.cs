@@ -63,7 +63,7 @@ namespace HeadMaster.Event {
 		}
 
 		protected override void OnHandle (EventInfo info) {
-			int money = ConfManager.Instance.SchoolParams["Sports"] * (_school_info.StudentInfo.TotalCount1 + _school_info.TeacherInfo.TotalCount);
+			int money = ConfManager.Instance.SchoolParams["Sports"] * (_school_info.StudentInfo.ActiveCount + _school_info.TeacherInfo.TotalCount);
 			int year = _school_info.TimeManager.CurrentYear;
 			int last_year = year - 1;
 			_popup_control.SetTitle(_popup_msg.title);
@@ -74,7 +74,7 @@ namespace HeadMaster.Event {
 		}
 
 		protected void OnHoldClick() {
-			int money = ConfManager.Instance.SchoolParams["Sports"] * (_school_info.StudentInfo.TotalCount1 + _school_info.TeacherInfo.TotalCount);
+			int money = ConfManager.Instance.SchoolParams["Sports"] * (_school_info.StudentInfo.ActiveCount + _school_info.TeacherInfo.TotalCount);
 			if(!_school_info.DecreaseMoney(money)) {
 				_popup_control.SetPrompt(ConfManager.Instance.PromptKeys["MoneyLess"]);
 				return;
@@ -98,7 +98,7 @@ namespace HeadMaster.Event {
 		}
 
 		protected override void OnHandle (EventInfo info) {
-			int money = ConfManager.Instance.SchoolParams["Sports"] * (_school_info.StudentInfo.TotalCount1 + _school_info.TeacherInfo.TotalCount);
+			int money = ConfManager.Instance.SchoolParams["Sports"] * (_school_info.StudentInfo.ActiveCount + _school_info.TeacherInfo.TotalCount);
 			int year = _school_info.TimeManager.CurrentYear;
 			int last_year = year - 1;
 			_popup_control.SetTitle(_popup_msg.title);
@@ -129,7 +129,7 @@ namespace HeadMaster.Event {
 		}
 
 		protected override void OnHandle (EventInfo info) {
-			int money = ConfManager.Instance.SchoolParams["Sports"] * (_school_info.StudentInfo.TotalCount1 + _school_info.TeacherInfo.TotalCount);
+			int money = ConfManager.Instance.SchoolParams["Sports"] * (_school_info.StudentInfo.ActiveCount + _school_info.TeacherInfo.TotalCount);
 			int year = _school_info.TimeManager.CurrentYear;
 			int next_year = year + 1;
 			_popup_control.SetTitle(_popup_msg.title);
@@ -140,7 +140,7 @@ namespace HeadMaster.Event {
 		}
 
 		protected void OnHoldClick() {
-			int money = ConfManager.Instance.SchoolParams["Sports"] * (_school_info.StudentInfo.TotalCount1 + _school_info.TeacherInfo.TotalCount);
+			int money = ConfManager.Instance.SchoolParams["Sports"] * (_school_info.StudentInfo.ActiveCount + _school_info.TeacherInfo.TotalCount);
 			if(!_school_info.DecreaseMoney(money)) {
 				_popup_control.SetPrompt(ConfManager.Instance.PromptKeys["MoneyLess"]);
 				return;
@@ -164,7 +164,7 @@ namespace HeadMaster.Event {
 		}
 
 		protected override void OnHandle (EventInfo info) {
-			int money = ConfManager.Instance.SchoolParams["Sports"] * (_school_info.StudentInfo.TotalCount1 + _school_info.TeacherInfo.TotalCount);
+			int money = ConfManager.Instance.SchoolParams["Sports"] * (_school_info.StudentInfo.ActiveCount + _school_info.TeacherInfo.TotalCount);
 			int year = _school_info.TimeManager.CurrentYear;
 			int next_year = year + 1;
 			_popup_control.SetTitle(_popup_msg.title);

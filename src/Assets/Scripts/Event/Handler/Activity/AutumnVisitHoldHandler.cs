@@ -14,7 +14,7 @@ namespace HeadMaster.Event
 		
 		protected override void OnHandle (EventInfo info)
 		{
-			int cost = ConfManager.Instance.SchoolParams ["Visit"] * (_school_info.StudentInfo.TotalCount1 + _school_info.TeacherInfo.TotalCount);
+			int cost = ConfManager.Instance.SchoolParams ["Visit"] * (_school_info.StudentInfo.ActiveCount + _school_info.TeacherInfo.TotalCount);
 			int bf_year = _school_info.TimeManager.CurrentYear;
 			int af_year = bf_year + 1;
 			_popup_control.SetTitle (_popup_msg.title);
